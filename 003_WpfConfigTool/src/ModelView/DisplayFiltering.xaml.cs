@@ -1,0 +1,53 @@
+using System.Windows;
+using System.Windows.Controls;
+using WpfConfigTool.ViewModels;
+
+namespace WpfConfigTool.ModelView
+{
+    /// <summary>
+    /// Interaction logic for DisplayFiltering.xaml
+    /// </summary>
+    public partial class DisplayFiltering : UserControl
+    {
+        public PanelFilteringVm Context;
+
+        public DisplayFiltering()
+        {
+            InitializeComponent();
+            Context = new PanelFilteringVm();
+            DataContext = Context;
+        }
+
+        private void FromNumericBox_OnValueChanged(object sender, RoutedPropertyChangedEventArgs<int> e)
+        {
+            bool isNetwork = false;
+
+            // Only the Panel radio button limits values to MaxPanelNumber. A null IsChecked does
+            // not parse, and is treated as unchecked.
+            bool.TryParse(PanelRadioButton.IsChecked.ToString(), out isNetwork);
+
+            if (isNetwork)
+            {
+                if (FromNumericBox.Value > Context.MaxPanelNumber)
+                {
+                    FromNumericBox.Value = Context.MaxPanelNumber;
+                }
+
+                if (ToNumericBox.Value > Context.MaxPanelNumber)
+                {
+                    ToNumericBox.Value = Context.MaxPanelNumber;
+                }
+            }
+
+            Context.FromValue = FromNumericBox.Value;
+
+            // The To value is raised to match From, so the range never runs backwards.
+            if (ToNumericBox.Value < FromNumericBox.Value)
+            {
+                ToNumericBox.Value = FromNumericBox.Value;
+            }
+
+            Context.ToValue = ToNumericBox.Value;
+        }
+    }
+}
