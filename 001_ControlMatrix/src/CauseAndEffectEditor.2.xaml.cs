@@ -3,7 +3,7 @@ using System.Windows;
 using System.Linq;
 using System.Windows.Input;
 using System.Windows.Controls;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System.Windows.Controls.Primitives;
 using Microsoft.Win32;
 using ControlMatrix.ViewModels;

@@ -8,7 +8,7 @@ using System.IO;
 using Microsoft.Win32;
 using ControlMatrix.Model;
 using ControlMatrix.ViewModels;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 namespace ControlMatrix
 {

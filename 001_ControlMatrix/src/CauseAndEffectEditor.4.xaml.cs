@@ -13,7 +13,7 @@ using System.Diagnostics;
 using DataAccessLayer;
 using System.Data.SqlClient;
 using ControlMatrix.ViewModels;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 namespace ControlMatrix
 {

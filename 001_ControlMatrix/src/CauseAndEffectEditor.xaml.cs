@@ -5,7 +5,7 @@ using System.Windows.Input;
 using ControlMatrix.Model;
 using ControlMatrix.ViewModels;
 using System.Windows.Controls;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 namespace ControlMatrix
 {

@@ -13,7 +13,7 @@ namespace ControlMatrix
     /// <summary>
     /// Cause and Effect Editor WPF Project, Interaction logic for CauseAndEffectEditor.xaml
     /// /// </summary>
-    public partial class CauseAndEffectEditor : Microsoft.Windows.Controls.Ribbon.RibbonWindow
+    public partial class CauseAndEffectEditor : System.Windows.Controls.Ribbon.RibbonWindow
     {
         #region Private Members
             private ControlMatrix.ViewModels.RuleViewModel _ruleVM;

@@ -17,7 +17,6 @@ using Microsoft.Win32;
 using Microsoft.Windows.Controls;
 
 using ControlMatrix;
-using NotifierControlLibrary;
 using WpfConfigTool.Communications;
 using WpfConfigTool.ViewModels;
 using ItsPrintEngine.Control;

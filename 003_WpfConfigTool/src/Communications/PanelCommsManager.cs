@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using PearlCommsComponent;
-using Remotion.Data.Linq.Collections;
+using System.Collections.ObjectModel;
 using WpfConfigTool.Model;
 using MessageBox = Microsoft.Windows.Controls.MessageBox;
 

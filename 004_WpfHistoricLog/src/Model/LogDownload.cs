@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using PearlCommsComponent;
-using Microsoft.Windows;
 using WpfHistoricLog.Communications;
 using WpfHistoricLog.Properties;
 
