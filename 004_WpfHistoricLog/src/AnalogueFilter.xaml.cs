@@ -1,0 +1,54 @@
+using System.Windows;
+using System.Windows.Input;
+
+namespace WpfHistoricLog
+{
+    /// <summary>
+    /// Interaction logic for AnalogueFilter.xaml
+    /// </summary>
+    public partial class AnalogueFilter : Window
+    {
+        public static RoutedCommand ConfirmCmd = new RoutedCommand();
+        public static RoutedCommand CancelCmd = new RoutedCommand();
+
+        /// <summary>
+        /// The inclusive range of the 12-bit analogue value (0 to 4095); set only on confirm, so both stay 0 after Cancel.
+        /// </summary>
+        public uint Value1;
+        public uint Value2;
+
+        public AnalogueFilter()
+        {
+            InitializeComponent();
+            nbValue1.Focus();
+        }
+
+        private void CommandBinding_CanExecute_ConfirmCmd(object sender, CanExecuteRoutedEventArgs e)
+        {
+            // OK stays disabled while the second value is below the first.
+            if (nbValue2.Value >= nbValue1.Value)
+            {
+                e.CanExecute = true;
+            }
+        }
+
+        private void CommandBinding_Executed_ConfirmCmd(object sender, ExecutedRoutedEventArgs e)
+        {
+            Value1 = (uint)nbValue1.Value;
+            Value2 = (uint)nbValue2.Value;
+            this.DialogResult = true;
+            this.Close();
+        }
+
+        private void CommandBinding_CanExecute_CancelCmd(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = true;
+        }
+
+        private void CommandBinding_Executed_CancelCmd(object sender, ExecutedRoutedEventArgs e)
+        {
+            this.DialogResult = false;
+            this.Close();
+        }
+    }
+}
