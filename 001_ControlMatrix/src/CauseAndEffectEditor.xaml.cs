@@ -95,7 +95,7 @@ namespace ControlMatrix
             rgiSenMCP.Content = CeStrings.txtSenMCP;
             rgiViewOther.Content = CeStrings.txtViewOther;
             rgiSmarts.Content = CeStrings.txtSmarts;
-            rgiMulti.Content = CeStrings.txtMulti;
+            rgiMulti.Content = CeStrings.txtAnyMulti;
             // These group selections are strings, so they must match the Content strings set just
             // above. Changing one without the other leaves nothing selected.
             rgInputDevTypes.SelectedValue = CeStrings.txtAnyInp;

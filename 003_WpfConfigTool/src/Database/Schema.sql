@@ -126,3 +126,67 @@ CREATE TABLE tblZoneReference (
     NetworkZoneID SMALLINT,
     ThAlarmStatusCoincCnt TINYINT
 );
+
+-- ----------------------------------------------------------------------------
+-- tblCeRules: the cause and effect rules of each panel (ControlMatrix), one row per
+-- line that holds a rule or a comment. RuleData is the line's record as in
+-- ControlMatrixRules.cfg (see ControlMatrix.ViewModels.RuleViewModel); InputText
+-- and OutputText are the descriptions of its cause and effect.
+-- ----------------------------------------------------------------------------
+CREATE TABLE tblCeRules (
+    PanelID TINYINT,
+    NetworkType TINYINT,
+    RuleID SMALLINT,
+    RuleData BLOB,
+    InputText TEXT,
+    OutputText TEXT,
+    Comments TEXT
+);
+
+-- ----------------------------------------------------------------------------
+-- tblTODPrograms: the ten time-of-day programs of each panel (ProgID 1..10).
+-- Start1..End4 are minutes after midnight; Days has bit 0 Monday .. bit 6 Sunday.
+-- ----------------------------------------------------------------------------
+CREATE TABLE tblTODPrograms (
+    PanelID TINYINT,
+    NetworkType TINYINT,
+    ProgID TINYINT,
+    Start1 SMALLINT,
+    End1 SMALLINT,
+    Start2 SMALLINT,
+    End2 SMALLINT,
+    Start3 SMALLINT,
+    End3 SMALLINT,
+    Start4 SMALLINT,
+    End4 SMALLINT,
+    Days TINYINT,
+    ManualOverride BIT,
+    DayModeAutoEntry BIT,
+    DayModeAutoExit BIT,
+    DayModeAffectLed BIT
+);
+
+-- ----------------------------------------------------------------------------
+-- tblCells: the cells of each panel, as the cause and effect editor offers them.
+-- ----------------------------------------------------------------------------
+CREATE TABLE tblCells (
+    PanelID TINYINT,
+    NetworkType TINYINT,
+    CellID TINYINT,
+    Description TEXT(32)
+);
+
+-- ----------------------------------------------------------------------------
+-- tblVirtualOutputs: the virtual outputs of each panel (VopID 1..512).
+-- VopType: 0 inactive, 1 sounder, 2 control.
+-- ----------------------------------------------------------------------------
+CREATE TABLE tblVirtualOutputs (
+    PanelID TINYINT,
+    NetworkType TINYINT,
+    VopID SMALLINT,
+    VopType TINYINT,
+    Silenceable BIT,
+    ZoneID SMALLINT,
+    PanelAddress TINYINT,
+    Description TEXT(32)
+);
