@@ -418,8 +418,7 @@ namespace ControlMatrix
             string sectionName = "appSettings";
             KeyValueConfigurationCollection keyValCol = configuration.AppSettings.Settings;
 
-            // Only an existing ConnectionString entry is changed here; if the key is missing from
-            // the file, nothing is added to it.
+            // An existing ConnectionString entry is changed here; a missing one is added below.
             foreach (KeyValueConfigurationElement k in keyValCol)
             {
                 if (k.Key == "ConnectionString")
@@ -428,9 +427,10 @@ namespace ControlMatrix
                 }
             }
 
-            // This updates the in-memory AppSettings collection, which can take effect even when
-            // the file has no ConnectionString key.
-            ConfigurationManager.AppSettings["ConnectionString"] = strNewConn;
+            // ConfigurationManager.AppSettings is read-only, so a file without the ConnectionString
+            // key gets it here, and the setting takes effect through the save below.
+            if (keyValCol["ConnectionString"] == null)
+                keyValCol.Add("ConnectionString", strNewConn);
             // Saving writes the exe configuration file, so this needs write access to the
             // application folder. RefreshSection then rereads it for later ConfigurationManager
             // reads.
