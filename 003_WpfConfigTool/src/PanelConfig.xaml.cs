@@ -573,7 +573,7 @@ namespace WpfConfigTool
             DataTable dataTable = _panelViewModel.CreatePanelDetailsTable();
             List<double> columnWidths = new List<double> { 350.0, 350.0 };
             // Create a "deep" clone of the header
-            string xaml = XamlWriter.Save(new ModelView.HeaderTemplate());
+            string xaml = XamlWriter.Save(new ControlMatrix.HeaderTemplate());
             // Build the document footer
             string filePath = ConfigurationManager.AppSettings["ConnectionString"];
             // Assumes the connection string contains Data Source=; if it does not, IndexOf returns
@@ -824,7 +824,7 @@ namespace WpfConfigTool
             PanelCommsManager commsManager = new PanelCommsManager();
             string response = String.Empty;
             // Without a successful connection nothing is sent, and no message is shown here.
-            if (commsManager.ConnectToPanel(ref response) == CommunicationCode.SUCCESS)
+            if (commsManager.ConnectToPanel(ref response) == CommunicationDialogResult.Yes)
             {
                 // The starting value is replaced when the panel returns a version; only versions
                 // from 1.05 to 1.21 inclusive are accepted.
@@ -953,7 +953,7 @@ namespace WpfConfigTool
                     {
                         PanelCommsManager commsManager = new PanelCommsManager();
                         string response = String.Empty;
-                        if (commsManager.ConnectToPanel(ref response) == CommunicationCode.SUCCESS)
+                        if (commsManager.ConnectToPanel(ref response) == CommunicationDialogResult.Yes)
                         {
                             commsManager.DoSendLogo(response);
                         }
@@ -980,7 +980,7 @@ namespace WpfConfigTool
 
             PanelCommsManager commsManager = new PanelCommsManager();
             string response = String.Empty;
-            if (commsManager.ConnectToPanel(ref response) == CommunicationCode.SUCCESS)
+            if (commsManager.ConnectToPanel(ref response) == CommunicationDialogResult.Yes)
             {
                 commsManager.DoReloadDefaultLogo(response);
             }

@@ -55,13 +55,13 @@ namespace WpfConfigTool.Model
         }
 
         /// <summary>
-        /// Always writes UserLogo.bin in the current working directory and overwrites any earlier
+        /// Always writes UserLogo.bin beside the executable and overwrites any earlier
         /// file. Errors go into errorList and the method returns false.
         /// </summary>
         public bool ConvertBitmapToBinFile()
         {
             bool isAccepted = true;
-            var stream = File.Open("UserLogo.bin", System.IO.FileMode.Create);
+            var stream = File.Open(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "UserLogo.bin"), System.IO.FileMode.Create);
             try
             {
                 // Convert image from bitmap to bin

@@ -47,7 +47,7 @@ namespace WpfConfigTool.ModelView
                 // programs.
                 for (byte s = 1; s < 11; s++)
                 {
-                    string sName = string.Format(WpfConfigTool.Resx.ConfigStrings.txtProgram, s);
+                    string sName = string.Format(WpfConfigTool.ConfigStrings.txtProgram, s);
                     this.cmbProgID.Items.Add(sName);
                 }
 
@@ -85,7 +85,7 @@ namespace WpfConfigTool.ModelView
                 DataGridTextColumn oCol1 = new DataGridTextColumn();
                 Binding oBinding1 = new Binding("Name") { Mode = BindingMode.OneWay };
                 oCol1.Binding = oBinding1;
-                oCol1.Header = WpfConfigTool.Resx.ConfigStrings.hdrDoW;
+                oCol1.Header = WpfConfigTool.ConfigStrings.hdrDoW;
                 oCol1.IsReadOnly = true;
 
                 DataGridCheckBoxColumn oCol2 = new DataGridCheckBoxColumn();
@@ -94,7 +94,7 @@ namespace WpfConfigTool.ModelView
                 // changed.
                 Binding oBinding2 = new Binding("IsSelected") { Mode = BindingMode.TwoWay, NotifyOnSourceUpdated = true };
                 oCol2.Binding = oBinding2;
-                oCol2.Header = WpfConfigTool.Resx.ConfigStrings.hdrTimeSettings;
+                oCol2.Header = WpfConfigTool.ConfigStrings.hdrTimeSettings;
 
                 // This method runs on every program switch, so the columns are added only the
                 // first time. The column objects built above are dropped on later calls.

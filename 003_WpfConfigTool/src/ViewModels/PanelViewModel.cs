@@ -987,7 +987,9 @@ namespace WpfConfigTool.ViewModels
             }
 
             var merge = MergeDataBufferWidthHeaderInfo(length, buffer, 1);
-            return WriteConfigFile(merge, configFolder, "PanelSettings.cfg", merge.Length);
+            var result = WriteConfigFile(merge, configFolder, "PanelSettings.cfg", merge.Length);
+            Array.Clear(_configHeader, 0, HdrSize);
+            return result;
         }
 
         private bool CreateConfigFiles_BreakOutPanelText(FirePanel item, string configFolder)
@@ -2347,7 +2349,7 @@ namespace WpfConfigTool.ViewModels
 
         private void SetPanelOptions_BreakOutMaintenanceInfo(byte[] databuffer)
         {
-            // Fields are UTF-16 big-endian, 58 bytes (29 characters) each, as
+            // Fields are UTF-16 big-endian, 58 bytes (29 characters) each and 57 for the last, as
             // CreateConfigFiles_BreakOutMaintenanceInfo writes them. Zero bytes decode to U+0000,
             // and those characters are stripped. Unused space and the "\0" written for empty
             // fields therefore come back as empty strings. A buffer too short for a field makes
@@ -2373,8 +2375,8 @@ namespace WpfConfigTool.ViewModels
                 PanelContactDetails.CompanyEmail = encoding.GetString(tempBuf).Replace("\0", string.Empty);
 
                 tempBuf = new byte[58];
-                Buffer.BlockCopy(databuffer, 173, tempBuf, 0, 58);
-                PanelContactDetails.CompanyReference = Encoding.Default.GetString(tempBuf).Replace("\0", string.Empty);
+                Buffer.BlockCopy(databuffer, 174, tempBuf, 0, 57);
+                PanelContactDetails.CompanyReference = encoding.GetString(tempBuf).Replace("\0", string.Empty);
             }
             catch (Exception exc)
             {
