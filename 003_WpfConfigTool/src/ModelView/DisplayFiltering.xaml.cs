@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using WpfConfigTool.Model;
 using WpfConfigTool.ViewModels;
 
 namespace WpfConfigTool.ModelView
@@ -48,6 +49,48 @@ namespace WpfConfigTool.ModelView
             }
 
             Context.ToValue = ToNumericBox.Value;
+        }
+
+        /// <summary>
+        /// Adds the range entered as a filter of the type chosen by the radio buttons. It is
+        /// stored by SaveAllFilters.
+        /// </summary>
+        private void AddFilterButton_Click(object sender, RoutedEventArgs e)
+        {
+            DisplayFilterType filterType = DisplayFilterType.Zone;
+            if (PanelRadioButton.IsChecked == true)
+            {
+                filterType = DisplayFilterType.Panel;
+            }
+            else if (ControlRadioButton.IsChecked == true)
+            {
+                filterType = DisplayFilterType.ControlEvent;
+            }
+
+            Context.FiltersList.Add(new DisplayFilter
+            {
+                DisplayFilterType = filterType,
+                RangeFrom = Context.FromValue,
+                RangeTo = Context.ToValue
+            });
+        }
+
+        /// <summary>
+        /// Removes the selected filter; a stored one (Id not 0) is queued for deletion.
+        /// </summary>
+        private void RemoveFilterButton_Click(object sender, RoutedEventArgs e)
+        {
+            DisplayFilter filter = DisplayFilterListBox.SelectedItem as DisplayFilter;
+            if (filter == null)
+            {
+                return;
+            }
+
+            if (filter.Id != 0)
+            {
+                Context.ListToDelete.Add(filter.Id);
+            }
+            Context.FiltersList.Remove(filter);
         }
     }
 }
