@@ -212,7 +212,8 @@ namespace PanelSimulator
         }
 
         /// <summary>
-        /// Writes the records left in the log to 0:\LOG, one file a day.
+        /// Writes the records left in the log to 0:\LOG, one file a day. The header holds "HL", the
+        /// year (2 bytes), month, day and the number of records (4 bytes), then zeros.
         /// </summary>
         private void WriteLogFiles()
         {

@@ -63,6 +63,10 @@ namespace PanelSimulator
                         default: throw new FormatException();
                     }
                 }
+                if (records < 0 || deleted < 0)
+                {
+                    throw new FormatException();
+                }
             }
             catch (Exception e) when (e is FormatException || e is OverflowException)
             {

@@ -23,7 +23,7 @@ namespace PearlCommsComponent
             public int size;
         }
 
-        private const int ReplyTimeout = 3000;
+        private const int ReplyTimeout = 500;
         private readonly object _callLock = new object();
         private volatile bool _aborted;
         private bool _keepOpen;
