@@ -71,6 +71,25 @@ namespace WpfConfigTool.Model
         Type_S200_ZMX_R,
         Type_S200_ASD22,
         Type_S200_ASD11,
-        Type_S200_ASD12
+        Type_S200_ASD12,
+
+        /// <summary>
+        /// The ID2000 sensors (enhanced sensors, from firmware 1.07) and the ID2000 extinguishing
+        /// module (from firmware 1.09).
+        /// </summary>
+        Id2000Optical,
+        Id2000Multifunction,
+        Id2000Extinguish,
+
+        /// <summary>
+        /// The names under which the zone manager counts the references of multi-channel modules,
+        /// one per channel; they share the codes of those modules.
+        /// </summary>
+        Type_S533_MULTISENSOR_PHOTO_INTLG = Type_S200_MOD_2IP,
+        Type_S535_IOR_MM_TEMP_SMK = Type_S200_ASD22,
+        Type_S536_AIXO_SMK_TEMP = Type_S200_MOD_2IP_1OP,
+        Type_S537_PHC = Type_S200_MOD_6OP,
+        Type_S538_AIXO_SMK_TEMP_MODULE = Type_S200_MOD_6OP_SUPR,
+        Type_S539_SOL_CO = Type_S200_MOD_10IP
     }
 }

@@ -60,6 +60,14 @@ namespace WpfConfigTool.Model
 
         #endregion getset
 
+        /// <summary>
+        /// Node type codes. Null stands for an address with no node.
+        /// </summary>
+        internal static class NodeTypes
+        {
+            internal const byte Null = 0xFF;
+        }
+
 
         public NetworkNode(byte address, byte nodetype, string Txt)
         {

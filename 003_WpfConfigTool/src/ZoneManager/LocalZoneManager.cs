@@ -409,9 +409,9 @@ namespace WpfConfigTool.ZoneManager
                 return isCompatible;
             }
             // An unassigned zone takes its type from its first entry. An unassigned zone with no
-            // entries keeps UnAssigned and accepts anything except a call point, which the last
+            // entries keeps Not_Defined and accepts anything except a call point, which the last
             // check rejects.
-            if(pz.PanelZoneType == ZoneType.UnAssigned)
+            if(pz.PanelZoneType == ZoneType.Not_Defined)
             {
                 if (pz.ZoneRefs.Any())
                 {
