@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using Microsoft.Windows.Controls;
-using WpfConfigTool.Localization;
 using WpfConfigTool.Model;
 using WpfConfigTool.ViewModels;
 using MessageBox = Microsoft.Windows.Controls.MessageBox;

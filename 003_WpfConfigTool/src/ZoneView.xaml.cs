@@ -21,7 +21,6 @@ using ControlMatrix;
 using ItsPrintEngine.Utils;
 using Microsoft.Win32;
 using WpfConfigTool.Help;
-using WpfConfigTool.Interface;
 using WpfConfigTool.Model;
 using WpfConfigTool.ModelView;
 using WpfConfigTool.ViewModels;

@@ -13,7 +13,6 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Drawing.Imaging;
 using WpfConfigTool.Model;
-using WpfConfigTool.Utilities;
 using ViewModel = WpfConfigTool.ViewModels;
 
 #endregion Using directives

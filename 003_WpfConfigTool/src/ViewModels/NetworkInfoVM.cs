@@ -22,7 +22,6 @@ using PearlCommsComponent;
 
 using WpfConfigTool.Communications;
 using WpfConfigTool.Model;
-using WpfConfigTool.Model.PanelParameters;
 
 namespace WpfConfigTool.ViewModels
 {
