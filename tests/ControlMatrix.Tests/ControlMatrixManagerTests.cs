@@ -1,0 +1,100 @@
+namespace ControlMatrix.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using DataAccessLayer;
+    using Xunit;
+
+    /// <summary>
+    /// The jobs the configuration tool hands to ControlMatrixManager, on a project database with a
+    /// panel and its rules.
+    /// </summary>
+    [Collection(ProjectDatabase.Collection)]
+    public class ControlMatrixManagerTests
+    {
+        private const int HeaderSize = 29;
+        private const int RecordSize = 35;
+        private const int NumberOfRules = 64;
+        private readonly ProjectDatabase db;
+
+        public ControlMatrixManagerTests(ProjectDatabase db)
+        {
+            this.db = db;
+        }
+
+        [Fact]
+        public void ExportRulesWritesTheStoredRulesToControlMatrixRulesCfg()
+        {
+            byte[] file = this.Export();
+
+            Assert.Equal("CE", new string(new[] { (char)file[0], (char)file[1] }));
+            Assert.Equal(HeaderSize + (NumberOfRules * RecordSize), file.Length);
+            Dictionary<short, byte[]> stored = this.db.StoredRules();
+            Assert.Equal(new short[] { 1, 2, 3 }, stored.Keys.OrderBy(k => k));
+            foreach (KeyValuePair<short, byte[]> rule in stored)
+            {
+                Assert.Equal(rule.Value, Record(file, rule.Key - 1));
+            }
+        }
+
+        [Fact]
+        public void TranslateRulesAndSaveOfTheFileRecordsPutsTheSameRulesBack()
+        {
+            byte[] file = this.Export();
+            Dictionary<short, byte[]> before = this.db.StoredRules();
+            DataAccessLayerFactory.GetDataAccessLayer().ExecuteQuery("DELETE FROM tblCeRules WHERE PanelID = ?", ProjectDatabase.PanelID);
+
+            this.db.Manager.TranslateRulesAndSave(Records(file), RecordSize, NumberOfRules, file[22], file[23]);
+
+            Dictionary<short, byte[]> after = this.db.StoredRules();
+            Assert.Equal(before.Keys.OrderBy(k => k), after.Keys.OrderBy(k => k));
+            foreach (KeyValuePair<short, byte[]> rule in before)
+            {
+                Assert.Equal(rule.Value, after[rule.Key]);
+            }
+        }
+
+        [Fact]
+        public void IsCeDataValidRefusesRecordsWithAnUnknownEvent()
+        {
+            byte[] file = this.Export();
+            byte[] records = Records(file);
+            Assert.True(this.db.Manager.IsCeDataValid(records, RecordSize, NumberOfRules, file[22], file[23]));
+
+            // Rule 3's cause, an alarm of device 1/12, is given event 13, which does not exist.
+            records[2 * RecordSize] = 13;
+
+            Assert.False(this.db.Manager.IsCeDataValid(records, RecordSize, NumberOfRules, file[22], file[23]));
+        }
+
+        [Fact]
+        public void IsCompatibleWithPanelNeedsFirmwareThatKnowsDelays()
+        {
+            // Rule 2 has a delay, which panels take from firmware 1.08 on.
+            Assert.False(this.db.Manager.IsCompatibleWithPanel(1.07));
+            Assert.True(this.db.Manager.IsCompatibleWithPanel(1.08));
+        }
+
+        private static byte[] Record(byte[] file, int index)
+        {
+            byte[] record = new byte[RecordSize];
+            Buffer.BlockCopy(file, HeaderSize + (index * RecordSize), record, 0, RecordSize);
+            return record;
+        }
+
+        private static byte[] Records(byte[] file)
+        {
+            return file.Skip(HeaderSize).ToArray();
+        }
+
+        private byte[] Export()
+        {
+            string folder = Path.Combine(this.db.Folder, Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            this.db.Manager.ExportRules(folder, 1.13);
+            return File.ReadAllBytes(Path.Combine(folder, "ControlMatrixRules.cfg"));
+        }
+    }
+}
