@@ -172,7 +172,7 @@ namespace WpfConfigTool.Model
         public ObservableCollection<TODProgram> LoadTODPrograms(byte panelId, byte networkType)
         {
             return Load(PanelTables.Select("tblTODPrograms", panelId, networkType, "ProgID"), row => new TODProgram(row),
-                        10, number => new TODProgram(number), program => program.ProgId);
+                        10, number => new TODProgram((byte)number), program => program.ProgId);
         }
 
         /// <summary>
@@ -181,7 +181,7 @@ namespace WpfConfigTool.Model
         public ObservableCollection<TVProgram> LoadTVPrograms(byte panelId, byte networkType)
         {
             return Load(PanelTables.Select("tblToneVolume", panelId, networkType, "PrgID"), row => new TVProgram(row),
-                        8, number => new TVProgram(number), program => program.PrgID);
+                        8, number => new TVProgram((byte)number), program => program.PrgID);
         }
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace WpfConfigTool.Model
         public ObservableCollection<SoftKey> LoadSoftKeys(byte panelId, byte networkType)
         {
             return Load(PanelTables.Select("tblSoftKeys", panelId, networkType, "KeyID"), row => new SoftKey(row),
-                        4, number => new SoftKey(number), key => key.Key);
+                        4, number => new SoftKey((byte)number), key => key.Key);
         }
 
         public ObservableCollection<User> LoadUsers(byte panelId, byte networkType)
@@ -214,7 +214,7 @@ namespace WpfConfigTool.Model
         public ObservableCollection<GasProfile> LoadGasProfiles()
         {
             return Load(PanelTables.Select("tblGasProfiles", PanelID, NetworkType, "ProfileNum"), row => new GasProfile(row),
-                        10, number => new GasProfile(number), profile => profile.ProfileNum);
+                        10, number => new GasProfile((byte)number), profile => profile.ProfileNum);
         }
 
         /// <summary>
@@ -460,14 +460,14 @@ namespace WpfConfigTool.Model
         /// The items of the stored rows, then new ones for the numbers 1 to count that have none, in
         /// number order.
         /// </summary>
-        private static ObservableCollection<T> Load<T>(DataRowCollection rows, Func<DataRow, T> fromRow, int count, Func<byte, T> create, Func<T, int> number)
+        private static ObservableCollection<T> Load<T>(DataRowCollection rows, Func<DataRow, T> fromRow, int count, Func<int, T> create, Func<T, int> number)
         {
             List<T> items = rows.Cast<DataRow>().Select(fromRow).ToList();
             for (int i = 1; i <= count; i++)
             {
                 if (items.All(item => number(item) != i))
                 {
-                    items.Add(create((byte)i));
+                    items.Add(create(i));
                 }
             }
             return new ObservableCollection<T>(items.OrderBy(number));
