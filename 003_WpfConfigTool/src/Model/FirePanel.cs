@@ -431,7 +431,8 @@ namespace WpfConfigTool.Model
         }
 
         /// <summary>
-        /// Removes the panel and everything stored for it; its network node stays, without a panel.
+        /// Removes the panel and everything stored for it, its control matrix too; its network node
+        /// stays, without a panel.
         /// </summary>
         public bool Delete()
         {
@@ -439,7 +440,7 @@ namespace WpfConfigTool.Model
             try
             {
                 dal.BeginTransaction();
-                foreach (string table in new[] { "tblPanels", "tblDisplayFilter", "tblPanelAccessKey" }.Concat(SettingsTables).Concat(DeviceTables))
+                foreach (string table in new[] { "tblPanels", "tblDisplayFilter", "tblPanelAccessKey", "tblCeRules", "tblCells" }.Concat(SettingsTables).Concat(DeviceTables))
                 {
                     PanelTables.Delete(dal, table, PanelID);
                 }

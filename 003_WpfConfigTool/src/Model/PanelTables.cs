@@ -128,13 +128,17 @@ namespace WpfConfigTool.Model
         }
 
         /// <summary>
-        /// Sets the named properties of item from the columns of the same names.
+        /// Sets the named properties of item from the columns of the same names; an empty (NULL)
+        /// column leaves its property as it is.
         /// </summary>
         internal static void LoadFields(object item, string[] fields, DataRow row)
         {
             foreach (string field in fields)
             {
-                item.GetType().GetProperty(field).SetValue(item, row[field], null);
+                if (row[field] != DBNull.Value)
+                {
+                    item.GetType().GetProperty(field).SetValue(item, row[field], null);
+                }
             }
         }
 
