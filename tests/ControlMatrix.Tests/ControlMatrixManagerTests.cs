@@ -14,9 +14,9 @@ namespace ControlMatrix.Tests
     [Collection(ProjectDatabase.Collection)]
     public class ControlMatrixManagerTests
     {
-        private const int HeaderSize = 29;
-        private const int RecordSize = 35;
-        private const int NumberOfRules = 64;
+        private const int HeaderSize = ProjectDatabase.HeaderSize;
+        private const int RecordSize = ProjectDatabase.RecordSize;
+        private const int NumberOfRules = ProjectDatabase.NumberOfRules;
         private readonly ProjectDatabase db;
 
         public ControlMatrixManagerTests(ProjectDatabase db)
@@ -27,7 +27,7 @@ namespace ControlMatrix.Tests
         [Fact]
         public void ExportRulesWritesTheStoredRulesToControlMatrixRulesCfg()
         {
-            byte[] file = this.Export();
+            byte[] file = this.db.Export();
 
             Assert.Equal("CE", new string(new[] { (char)file[0], (char)file[1] }));
             Assert.Equal(HeaderSize + (NumberOfRules * RecordSize), file.Length);
@@ -42,11 +42,11 @@ namespace ControlMatrix.Tests
         [Fact]
         public void TranslateRulesAndSaveOfTheFileRecordsPutsTheSameRulesBack()
         {
-            byte[] file = this.Export();
+            byte[] file = this.db.Export();
             Dictionary<short, byte[]> before = this.db.StoredRules();
             DataAccessLayerFactory.GetDataAccessLayer().ExecuteQuery("DELETE FROM tblCeRules WHERE PanelID = ?", ProjectDatabase.PanelID);
 
-            this.db.Manager.TranslateRulesAndSave(Records(file), RecordSize, NumberOfRules, file[22], file[23]);
+            this.db.Manager.TranslateRulesAndSave(ProjectDatabase.Records(file), RecordSize, NumberOfRules, file[22], file[23]);
 
             Dictionary<short, byte[]> after = this.db.StoredRules();
             Assert.Equal(before.Keys.OrderBy(k => k), after.Keys.OrderBy(k => k));
@@ -59,8 +59,8 @@ namespace ControlMatrix.Tests
         [Fact]
         public void IsCeDataValidRefusesRecordsWithAnUnknownEvent()
         {
-            byte[] file = this.Export();
-            byte[] records = Records(file);
+            byte[] file = this.db.Export();
+            byte[] records = ProjectDatabase.Records(file);
             Assert.True(this.db.Manager.IsCeDataValid(records, RecordSize, NumberOfRules, file[22], file[23]));
 
             // Rule 3's cause, an alarm of device 1/12, is given event 13, which does not exist.
@@ -82,19 +82,6 @@ namespace ControlMatrix.Tests
             byte[] record = new byte[RecordSize];
             Buffer.BlockCopy(file, HeaderSize + (index * RecordSize), record, 0, RecordSize);
             return record;
-        }
-
-        private static byte[] Records(byte[] file)
-        {
-            return file.Skip(HeaderSize).ToArray();
-        }
-
-        private byte[] Export()
-        {
-            string folder = Path.Combine(this.db.Folder, Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            this.db.Manager.ExportRules(folder, 1.13);
-            return File.ReadAllBytes(Path.Combine(folder, "ControlMatrixRules.cfg"));
         }
     }
 }

@@ -27,6 +27,9 @@ namespace ControlMatrix.Tests
     {
         public const string Collection = "Project database";
         public const byte PanelID = 1;
+        public const int HeaderSize = 29;
+        public const int RecordSize = 35;
+        public const int NumberOfRules = 64;
         public const string PanelName = "Stairwell panel";
 
         public ProjectDatabase()
@@ -80,6 +83,27 @@ namespace ControlMatrix.Tests
                 rules.Add((short)row["RuleID"], (byte[])row["RuleData"]);
             }
             return rules;
+        }
+
+        /// <summary>
+        /// The file that ExportRules writes to a new folder.
+        /// </summary>
+        public byte[] Export()
+        {
+            string folder = Path.Combine(this.Folder, Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            this.Manager.ExportRules(folder, 1.13);
+            return File.ReadAllBytes(Path.Combine(folder, "ControlMatrixRules.cfg"));
+        }
+
+        /// <summary>
+        /// The records of an exported file, as a panel hands them over: the file without its header.
+        /// </summary>
+        public static byte[] Records(byte[] file)
+        {
+            byte[] records = new byte[file.Length - HeaderSize];
+            Buffer.BlockCopy(file, HeaderSize, records, 0, records.Length);
+            return records;
         }
 
         public void Dispose()
