@@ -220,12 +220,13 @@ namespace WpfConfigTool.ViewModels
         }
 
         /// <summary>
-        /// Stores every zone in tblZoneReference, in one transaction. Returns false when a zone
-        /// could not be stored.
+        /// Stores every zone in tblZoneReference, and a changed network zone map in tblNtwZoneMap,
+        /// in one transaction. Returns false when a zone could not be stored.
         /// </summary>
         public bool SaveZoneConfig()
         {
             bool result = true;
+            FirePanel panel = FirePanel.CurrentPanel;
             DataAccessLayerBaseClass dataAccess = DataAccessLayerFactory.GetDataAccessLayer();
             try
             {
@@ -237,11 +238,20 @@ namespace WpfConfigTool.ViewModels
                         result = false;
                     }
                 }
+                if (panel.ZoneMapHasChanged)
+                {
+                    PanelTables.Delete(dataAccess, "tblNtwZoneMap", panel.PanelID);
+                    foreach (KeyValuePair<byte, int> position in panel.NtwZoneMap)
+                    {
+                        PanelTables.Insert(dataAccess, "tblNtwZoneMap", panel.PanelID, panel.NetworkType, "MapPosition, NetworkZone",
+                                           position.Key, (short)position.Value);
+                    }
+                }
                 dataAccess.CommitTransaction();
             }
             catch (Exception exc)
             {
-                MessageBox.Show(exc.Message, ConfigStrings.txtError, MessageBoxButton.OK, MessageBoxImage.Hand);
+                ShowMessage(exc.Message, ConfigStrings.txtError);
                 result = false;
             }
             return result;
@@ -280,8 +290,7 @@ namespace WpfConfigTool.ViewModels
             NetworkZone networkZone = panel.NetworkZones.FirstOrDefault(item => item.NtwZone == ntwZone);
             if (networkZone != null && networkZone.NtwZoneReferences.Any())
             {
-                MessageBox.Show(string.Format(ConfigStrings.msgNtwZoneInUse, ntwZone), ConfigStrings.txtWarning,
-                                MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                ShowMessage(string.Format(ConfigStrings.msgNtwZoneInUse, ntwZone), ConfigStrings.txtWarning);
                 return;
             }
 
@@ -554,7 +563,7 @@ namespace WpfConfigTool.ViewModels
             }
             catch (Exception exc)
             {
-                MessageBox.Show(exc.Message);
+                ShowMessage(exc.Message);
                 return false;
             }
             return true;
@@ -569,7 +578,7 @@ namespace WpfConfigTool.ViewModels
             var workbook = new ExcelQueryFactory(excelFile);
             if (!workbook.GetWorksheetNames().Contains("Zones"))
             {
-                MessageBox.Show(ConfigStrings.errInvalidFileFormat);
+                ShowMessage(ConfigStrings.errInvalidFileFormat);
                 return;
             }
 
@@ -593,7 +602,7 @@ namespace WpfConfigTool.ViewModels
             }
             catch (Exception exc)
             {
-                MessageBox.Show(exc.Message, ConfigStrings.errInvalidFileFormat, MessageBoxButton.OK, MessageBoxImage.Hand);
+                ShowMessage(exc.Message, ConfigStrings.errInvalidFileFormat);
             }
             RefreshZones();
         }
@@ -605,10 +614,8 @@ namespace WpfConfigTool.ViewModels
         {
             if (text.Length > MaxTextLength)
             {
-                Mouse.OverrideCursor = Cursors.Arrow;
-                MessageBox.Show(string.Format(ConfigStrings.txtLenghtOfTxt, text, index) + Environment.NewLine +
-                                ConfigStrings.errExceedsLimit32 + Environment.NewLine + ConfigStrings.txtTruncating);
-                Mouse.OverrideCursor = Cursors.Wait;
+                ShowMessage(string.Format(ConfigStrings.txtLenghtOfTxt, text, index) + Environment.NewLine +
+                            ConfigStrings.errExceedsLimit32 + Environment.NewLine + ConfigStrings.txtTruncating);
                 text = text.Remove(MaxTextLength);
             }
             return text;
@@ -674,13 +681,13 @@ namespace WpfConfigTool.ViewModels
             }
             catch (IOException exc)
             {
-                MessageBox.Show(exc.Message);
+                ShowMessage(exc.Message);
                 return false;
             }
 
             if (data.Length < HdrSize)
             {
-                MessageBox.Show(ConfigStrings.errInvalidFileFormat);
+                ShowMessage(ConfigStrings.errInvalidFileFormat);
                 return false;
             }
 
@@ -694,14 +701,14 @@ namespace WpfConfigTool.ViewModels
             byte expectedSize = fileCode.Equals("LZ") ? ZoneRecSize : ZoneTxtRecSize;
             if (!fileCode.Equals("LZ") && !fileCode.Equals("DZ"))
             {
-                MessageBox.Show(string.Format(ConfigStrings.errFileCorrupted1, Path.GetFileName(fileName)) + Environment.NewLine +
+                ShowMessage(string.Format(ConfigStrings.errFileCorrupted1, Path.GetFileName(fileName)) + Environment.NewLine +
                                 ConfigStrings.errFileCorrupted2);
                 return false;
             }
 
             if (recSize != expectedSize)
             {
-                MessageBox.Show(string.Format(ConfigStrings.txtCurrentRecSize, recSize) + Environment.NewLine +
+                ShowMessage(string.Format(ConfigStrings.txtCurrentRecSize, recSize) + Environment.NewLine +
                                 string.Format(ConfigStrings.txtExpectedRecSize, expectedSize) + Environment.NewLine +
                                 string.Format(ConfigStrings.txtDataFormatVer, major, minor));
                 return false;
@@ -709,7 +716,7 @@ namespace WpfConfigTool.ViewModels
 
             if (nodeAddress != GetNodeAddress())
             {
-                MessageBox.Show(string.Format(ConfigStrings.errNodeMismatch1, nodeAddress) + Environment.NewLine +
+                ShowMessage(string.Format(ConfigStrings.errNodeMismatch1, nodeAddress) + Environment.NewLine +
                                 string.Format(ConfigStrings.errNodeMismatch2, FirePanel.CurrentPanel.Address));
                 return false;
             }
@@ -842,7 +849,7 @@ namespace WpfConfigTool.ViewModels
             }
             catch (IOException exc)
             {
-                MessageBox.Show(string.Format(ConfigStrings.errFileLocked, exc.GetType().Name));
+                ShowMessage(string.Format(ConfigStrings.errFileLocked, exc.GetType().Name));
             }
             return File.Exists(path);
         }
@@ -860,6 +867,26 @@ namespace WpfConfigTool.ViewModels
                 ZoneNumber = index,
                 PanelID = FirePanel.CurrentPanel.PanelID
             };
+        }
+
+        /// <summary>
+        /// Every message of the zone jobs is shown from here, with the normal cursor while it is
+        /// up, so that the jobs themselves name no screen type.
+        /// </summary>
+        private static void ShowMessage(string message)
+        {
+            Cursor cursor = Mouse.OverrideCursor;
+            Mouse.OverrideCursor = Cursors.Arrow;
+            MessageBox.Show(message);
+            Mouse.OverrideCursor = cursor;
+        }
+
+        private static void ShowMessage(string message, string caption)
+        {
+            Cursor cursor = Mouse.OverrideCursor;
+            Mouse.OverrideCursor = Cursors.Arrow;
+            MessageBox.Show(message, caption, MessageBoxButton.OK, MessageBoxImage.Hand);
+            Mouse.OverrideCursor = cursor;
         }
 
         private static bool UseNetworkZones()
