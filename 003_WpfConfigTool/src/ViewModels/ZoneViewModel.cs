@@ -251,6 +251,7 @@ namespace WpfConfigTool.ViewModels
             }
             catch (Exception exc)
             {
+                dataAccess.RollbackTransaction();
                 ShowMessage(exc.Message, ConfigStrings.txtError);
                 result = false;
             }
@@ -258,16 +259,17 @@ namespace WpfConfigTool.ViewModels
         }
 
         /// <summary>
-        /// Releases the network zones that RemoveNetworkZone took off the map: a zone no device of
-        /// the site uses any more loses its stored settings and text.
+        /// Releases the network zones that RemoveNetworkZone took off the map: a zone that no
+        /// device and no panel's map of the site uses any more loses its stored settings and text.
         /// </summary>
         public void FreeUpNtwZones()
         {
             DataAccessLayerBaseClass dataAccess = DataAccessLayerFactory.GetDataAccessLayer();
             foreach (int ntwZone in _ntwZonesToFree)
             {
-                object count = dataAccess.ExecuteScalar("SELECT COUNT(*) FROM tblDevices WHERE NetworkZoneNum = ?", ntwZone);
-                if (count == null || (int)count == 0)
+                object devices = dataAccess.ExecuteScalar("SELECT COUNT(*) FROM tblDevices WHERE NetworkZoneNum = ?", ntwZone);
+                object positions = dataAccess.ExecuteScalar("SELECT COUNT(*) FROM tblNtwZoneMap WHERE NetworkZone = ?", ntwZone);
+                if ((int)devices == 0 && (int)positions == 0)
                 {
                     dataAccess.ExecuteQuery("DELETE FROM tblZoneReference WHERE NetworkZoneID = ?", ntwZone);
                 }
@@ -422,6 +424,7 @@ namespace WpfConfigTool.ViewModels
                     LoopNum = Convert.ToByte(row["LoopNumber"]),
                     Address = Convert.ToInt16(row["DeviceID"]),
                     Channel = Convert.ToByte(row["Channel"]),
+                    CellNum = Convert.ToByte(row["CellNum"]),
                     DevTypeCode = Convert.ToByte(row["DeviceType"]),
                     IsModule = Convert.ToBoolean(row["DeviceCategory"]),
                     DeviceText = row["Description"].ToString()
