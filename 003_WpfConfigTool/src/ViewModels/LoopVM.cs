@@ -1674,7 +1674,7 @@ namespace WpfConfigTool.ViewModels
 
 			byte recordsType = 1;
 			// The record type follows the panel version. 1.12 gives type 2, 1.13 and above give
-			// type 4 with 26-byte records, and 1.14 gives type 3 with 25-byte records. Versions
+			// type 4 with 26-byte records, and 14 gives type 3 with 25-byte records. Versions
 			// below 1.12 keep type 1.
 			if (panelVer == 1.12)
 			{
@@ -1690,9 +1690,9 @@ namespace WpfConfigTool.ViewModels
 				_recSize = 26;
 			}
 
-			// This test must stay after the one for 1.13, because 1.14 passes that test too. Only
+			// This test must stay after the one for 1.13, because 14 passes that test too. Only
 			// this later assignment turns it into type 3.
-			if (panelVer == 1.14)
+			if (panelVer == 14)
 			{
 				recordsType = 3;
 				_recSize = 25;
