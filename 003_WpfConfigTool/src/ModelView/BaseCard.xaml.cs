@@ -1,9 +1,4 @@
-using System.Linq;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Data;
 using WpfConfigTool.Model;
-using WpfConfigTool.ViewModels;
 
 namespace WpfConfigTool.ModelView
 {
@@ -11,46 +6,16 @@ namespace WpfConfigTool.ModelView
     /// Interaction logic for BaseCard.xaml: the base card options of the current panel's
     /// CommsCardSettings.
     /// </summary>
-    public partial class BaseCard : UserControl
+    public partial class BaseCard : PanelSettingsTab
     {
-        private PanelViewModel m_PanelViewModel;
-        /// <summary>
-        /// Set once the controls are bound; Loaded is raised again each time the tab is shown.
-        /// </summary>
-        private bool DataBindingSet = false;
-
         public BaseCard()
         {
             InitializeComponent();
         }
 
-        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        internal override void BindToPanel(FirePanel currentPanel)
         {
-            if (!DataBindingSet)
-            {
-                m_PanelViewModel = (PanelViewModel)DataContext;
-
-                FirePanel currentPanel = m_PanelViewModel.FirePanels.FirstOrDefault(fp => fp.PanelID == FirePanel.CurrentPanel.PanelID && fp.NetworkType == FirePanel.CurrentPanel.NetworkType);
-                // Stays unbound when the current panel is not found, so the next load tries again.
-                if (currentPanel != null)
-                {
-                    grdCommsCard.DataContext = currentPanel.CommsCardSetting;
-                    DataBindingSet = true;
-                }
-            }
-        }
-
-        /// <summary>
-        /// Every bound control reports its edits here, and the handler marks the panel and the
-        /// whole configuration as unsaved.
-        /// </summary>
-        private void CommsCard_SourceUpdated(object sender, DataTransferEventArgs e)
-        {
-            if (PanelViewModel.ControlsLoaded)
-            {
-                PanelViewModel.NeedsSaving = true;
-                FirePanel.CurrentPanel.HasChanged = true;
-            }
+            grdCommsCard.DataContext = currentPanel.CommsCardSetting;
         }
     }
 }

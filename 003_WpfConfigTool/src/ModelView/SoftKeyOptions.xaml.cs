@@ -1,55 +1,20 @@
-using System.Linq;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Data;
 using WpfConfigTool.Model;
-using WpfConfigTool.ViewModels;
 
 namespace WpfConfigTool.ModelView
 {
     /// <summary>
     /// Interaction logic for SoftKeyOptions.xaml: the soft keys of the current panel.
     /// </summary>
-    public partial class SoftKeyOptions : UserControl
+    public partial class SoftKeyOptions : PanelSettingsTab
     {
-        private PanelViewModel m_PanelViewModel;
-        /// <summary>
-        /// Set once the controls are bound; Loaded is raised again each time the tab is shown.
-        /// </summary>
-        private bool DataBindingSet = false;
-
         public SoftKeyOptions()
         {
             InitializeComponent();
         }
 
-        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        internal override void BindToPanel(FirePanel currentPanel)
         {
-            if (!DataBindingSet)
-            {
-                m_PanelViewModel = (PanelViewModel)DataContext;
-
-                FirePanel currentPanel = m_PanelViewModel.FirePanels.FirstOrDefault(fp => fp.PanelID == FirePanel.CurrentPanel.PanelID && fp.NetworkType == FirePanel.CurrentPanel.NetworkType);
-                // Stays unbound when the current panel is not found, so the next load tries again.
-                if (currentPanel != null)
-                {
-                    dtgSoftKeys.ItemsSource = currentPanel.SoftKeys;
-                    DataBindingSet = true;
-                }
-            }
-        }
-
-        /// <summary>
-        /// Every edited cell reports here, and the handler marks the panel and the
-        /// whole configuration as unsaved.
-        /// </summary>
-        private void SoftKey_SourceUpdated(object sender, DataTransferEventArgs e)
-        {
-            if (PanelViewModel.ControlsLoaded)
-            {
-                PanelViewModel.NeedsSaving = true;
-                FirePanel.CurrentPanel.HasChanged = true;
-            }
+            dtgSoftKeys.ItemsSource = currentPanel.SoftKeys;
         }
     }
 }
