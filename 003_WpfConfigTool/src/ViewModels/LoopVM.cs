@@ -521,12 +521,12 @@ namespace WpfConfigTool.ViewModels
 				channel.Latched = true;
 			}
 
-			if (databuffer[20] == 1)
+			if (databuffer[21] == 1)
 			{
 				channel.DisplayMode = true;
 			}
 			
-				channel.ViewSensorRef1 = databuffer[21];
+				channel.ViewSensorRef1 = databuffer[22];
 
 			return channel;
 		}
