@@ -1,5 +1,7 @@
 namespace WpfConfigTool.Tests
 {
+    using System;
+    using System.IO;
     using System.Linq;
     using WpfConfigTool.Model;
     using WpfConfigTool.ViewModels;
@@ -46,6 +48,28 @@ namespace WpfConfigTool.Tests
             Assert.Equal(new object[] { "Kitchen 'east' and the rooms be", (byte)2, true, (byte)9 },
                          new object[] { zone2.ZoneDescription, zone2.AlarmStatusCoincCnt, zone2.AutoResetFrom1stAlarm, zone2.AlarmStatusTimeout });
             Assert.Equal(string.Empty, loaded.Zones[0].ZoneDescription);
+        }
+
+        [Fact]
+        public void ZoneFilesAreExportedAndImported()
+        {
+            ProjectDatabase.NewPanel("Zone files", 3);
+            ZoneViewModel zones = new ZoneViewModel();
+            zones.InitializeZones();
+            zones.Zones[2].ZoneDescription = "Boiler room";
+            zones.Zones[2].AlarmStatusCoincCnt = 3;
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Assert.True(zones.CreateConfigFiles(folder, 1.13));
+
+            // LocalZone.cfg and ZoneText.cfg, read as the zone view imports them.
+            ZoneViewModel imported = new ZoneViewModel();
+            imported.InitializeZones();
+            Assert.True(imported.ReadConfigFiles(Path.Combine(folder, "LocalZone.cfg")));
+            Assert.True(imported.ReadConfigFiles(Path.Combine(folder, "ZoneText.cfg")));
+            Directory.Delete(folder, true);
+            Assert.Equal("Boiler room", imported.Zones[2].ZoneDescription);
+            Assert.Equal((byte)3, imported.Zones[2].AlarmStatusCoincCnt);
         }
 
         [Fact]
