@@ -67,9 +67,16 @@ namespace WpfConfigTool.Tests
             imported.InitializeZones();
             Assert.True(imported.ReadConfigFiles(Path.Combine(folder, "LocalZone.cfg")));
             Assert.True(imported.ReadConfigFiles(Path.Combine(folder, "ZoneText.cfg")));
-            Directory.Delete(folder, true);
             Assert.Equal("Boiler room", imported.Zones[2].ZoneDescription);
             Assert.Equal((byte)3, imported.Zones[2].AlarmStatusCoincCnt);
+
+            // The zone texts to Excel and back.
+            string workbook = Path.Combine(folder, "Zones.xlsx");
+            Assert.True(zones.CreateXlsFile(workbook));
+            imported.Zones[2].ZoneDescription = string.Empty;
+            imported.ReadXlsfile(workbook);
+            Directory.Delete(folder, true);
+            Assert.Equal("Boiler room", imported.Zones[2].ZoneDescription);
         }
 
         [Fact]
