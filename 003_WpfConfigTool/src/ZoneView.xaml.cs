@@ -945,8 +945,8 @@ namespace WpfConfigTool
                                     ListSortDirection.Descending : ListSortDirection.Ascending;
                     }
 
-                    // The header text is used as the property path for sorting.
-                    var columnBinding = headerClicked.Column.Header as string;
+                    // The column's binding path is used as the property path for sorting.
+                    var columnBinding = ((Binding)headerClicked.Column.DisplayMemberBinding).Path.Path;
                     Sort(columnBinding, direction);
 
                     if (direction == ListSortDirection.Ascending)
