@@ -100,6 +100,8 @@ namespace WpfHistoricLog
                 return;
             }
 
+            // A record that arrived after a stopped download is left in the staging list.
+            _historicLogVM.DataLogs.Clear();
             if (Path.GetExtension(dialog.FileName).ToLower() == ".xls")
             {
                 // ReadXlsfile expects the caller to show the wait cursor.
@@ -217,12 +219,13 @@ namespace WpfHistoricLog
         }
 
         /// <summary>
-        /// Downloads the panel's log. The records collect in the VM's staging list (DataLogs);
-        /// as OpenLogFile does for a file, they then replace the whole log and the list is
-        /// emptied.
+        /// Downloads the panel's log. The records collect in the VM's staging list (DataLogs),
+        /// emptied first of what a stopped download left; as OpenLogFile does for a file, they
+        /// then replace the whole log and the list is emptied.
         /// </summary>
         private void CommandBinding_Executed_DataTransfer(object sender, ExecutedRoutedEventArgs e)
         {
+            _historicLogVM.DataLogs.Clear();
             if (_historicLogVM.ReadLogData(_panelInfo))
             {
                 _historicLogVM.HistoricData.Clear();
