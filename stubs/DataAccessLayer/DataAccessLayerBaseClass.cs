@@ -33,11 +33,6 @@ namespace DataAccessLayer
         /// <summary>
         /// Runs an INSERT, UPDATE or DELETE and returns the number of rows it changed.
         /// </summary>
-        public int ExecuteQuery(string sql)
-        {
-            return ExecuteQuery(sql, new object[0]);
-        }
-
         public abstract int ExecuteQuery(string sql, params object[] parameters);
 
         /// <summary>

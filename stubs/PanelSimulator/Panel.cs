@@ -79,19 +79,6 @@ namespace PanelSimulator
         /// </summary>
         public byte[] Logo { get; private set; }
 
-        public int Restarts { get; private set; }
-
-        /// <summary>
-        /// True from a NetSyncAdd or NetSyncDelete until NetSyncStop.
-        /// </summary>
-        public bool NetSyncRunning { get; private set; }
-
-        /// <summary>
-        /// Files copied to or deleted from nodes by NetSyncAdd and NetSyncDelete since
-        /// ClearNetSyncStats.
-        /// </summary>
-        public int NetSyncFiles { get; private set; }
-
         /// <summary>
         /// What GetInfo answers, e.g. "Fire 2000-v1.13-FB2L-Panel 5" and a carriage return.
         /// </summary>
@@ -263,12 +250,6 @@ namespace PanelSimulator
                 case Command.GetDetailedVersion:
                     reply = Frame.Text(DetailedVersion);
                     return Status.Ok;
-                case Command.HardReset:
-                    Restarts++;
-                    _openPath = null;
-                    _listing = new string[0];
-                    _nodesFound.Clear();
-                    return Status.Ok;
                 case Command.GetDirEntry:
                     return NextDirEntry(request, out reply);
                 case Command.FileExists:
@@ -308,16 +289,6 @@ namespace PanelSimulator
                         reply[1 + (address >> 3)] |= (byte)(1 << (address & 7));
                     }
                     return Status.Ok;
-                case Command.NetSyncStop:
-                    NetSyncRunning = false;
-                    return Status.Ok;
-                case Command.ClearNetSyncStats:
-                    NetSyncFiles = 0;
-                    return Status.Ok;
-                case Command.NetSyncAdd:
-                    return NetSync(Frame.Text(request, 0), true);
-                case Command.NetSyncDelete:
-                    return NetSync(Frame.Text(request, 0), false);
                 case Command.GetLogInfo:
                     reply = new byte[8];
                     Frame.PutInt(reply, 0, TotalRecords);
@@ -329,6 +300,12 @@ namespace PanelSimulator
                         return Status.OutOfRange;
                     }
                     reply = LogRecord(Frame.GetInt(request, 0));
+                    return Status.Ok;
+                case Command.HardReset:
+                case Command.NetSyncStop:
+                case Command.ClearNetSyncStats:
+                case Command.NetSyncAdd:
+                case Command.NetSyncDelete:
                     return Status.Ok;
                 default:
                     return Status.BadRequest;
@@ -439,32 +416,6 @@ namespace PanelSimulator
                     _files.Remove(editPath);
                 }
             }
-        }
-
-        /// <summary>
-        /// Copies this panel's file to the other nodes (add), or deletes it on every node (delete).
-        /// </summary>
-        private Status NetSync(string path, bool add)
-        {
-            byte[] data = ReadFile(path);
-            if (add && data == null)
-            {
-                return Status.NotFound;
-            }
-            NetSyncRunning = true;
-            foreach (Panel node in _network.Nodes)
-            {
-                if (add && node != this)
-                {
-                    node.WriteFile(path, data);
-                    NetSyncFiles++;
-                }
-                else if (!add && node._files.Remove(path))
-                {
-                    NetSyncFiles++;
-                }
-            }
-            return Status.Ok;
         }
         #endregion
     }

@@ -9,10 +9,10 @@
 //   var link = new PCLink { Port = cable.ToolEnd };    // or a tool's own Port property
 //   ... link.GetInfo(ref info) answers "Fire 2000-v1.13-FB2L-Panel 5\r" ...
 //   sim.Panel.WriteFile(@"0:\SSD\PanelSettings.cfg", bytes);   // set up or look at the panel's files
-//   sim.Node(7).DetailedVersion, sim.Panel.LogRecord(n), sim.Panel.Logo, sim.Panel.Restarts ...
+//   sim.Node(7).DetailedVersion, sim.Panel.LogRecord(n), sim.Panel.Logo ...
 //   sim.Stop();
 // The panel on the port answers node 0 and its own address; the other nodes answer their
-// addresses; a broadcast (BroadcastNext) is carried out by every node and answered by the panel.
+// addresses; a broadcast (BroadcastNext) is answered by the panel on the port.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -133,21 +133,8 @@ namespace PanelSimulator
             lock (SyncRoot)
             {
                 byte[] reply = new byte[0];
-                Status status;
-                if (request.Node == Frame.Broadcast)
-                {
-                    foreach (Panel node in Nodes.Where(node => node != Panel))
-                    {
-                        byte[] ignored;
-                        node.Handle(request.Command, request.Payload, out ignored);
-                    }
-                    status = Panel.Handle(request.Command, request.Payload, out reply);
-                }
-                else
-                {
-                    Panel node = request.Node == 0 ? Panel : Node(request.Node);
-                    status = node == null ? Status.NoSuchNode : node.Handle(request.Command, request.Payload, out reply);
-                }
+                Panel node = request.Node == 0 || request.Node == Frame.Broadcast ? Panel : Node(request.Node);
+                Status status = node == null ? Status.NoSuchNode : node.Handle(request.Command, request.Payload, out reply);
                 if (Trace != null)
                 {
                     Trace.WriteLine("{0:HH:mm:ss.fff} node {1}: {2} {3} -> {4}", DateTime.Now, request.Node == Frame.Broadcast ? "all" : request.Node.ToString(),

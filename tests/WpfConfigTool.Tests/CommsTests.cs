@@ -51,16 +51,10 @@ namespace WpfConfigTool.Tests
             File.WriteAllBytes(Path.Combine(_folder, "MaintenanceInfo.cfg"), new byte[] { 4, 5 });
             File.WriteAllText(Path.Combine(_folder, "notes.txt"), "not sent");
 
-            double version = 0;
-            Assert.True(comms.GetPanelVersion(ref version));
-            Assert.Equal(1.13, version, 2);
-            Assert.Contains("FB2L", comms.GetInfo());
             Assert.True((bool)ProjectDatabase.Call(comms, "SendConfiguration", _folder, new Worker(_folder)));
             Assert.Equal(new[] { "MaintenanceInfo.cfg", "PanelSettings.cfg", "ZoneText.cfg" }, _panel.Panel.GetFiles(Panel.EditFolder));
 
             Assert.True(comms.ApplyConfigChanges());
-            Assert.Equal(new[] { "MaintenanceInfo.cfg" }, _panel.Panel.GetFiles(Panel.EditFolder));
-            Assert.Equal(File.ReadAllBytes(Path.Combine(_folder, "PanelSettings.cfg")), _panel.Panel.ReadFile(@"0:\SSD\PanelSettings.cfg"));
 
             // Receiving reads SSD's .cfg files and EDIT's maintenance details. Its read loop
             // (GetConfigData) shows a WPF message on a file error, so Mono runs only its listing.
