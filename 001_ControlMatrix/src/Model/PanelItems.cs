@@ -27,13 +27,12 @@ namespace ControlMatrix.Model
     }
 
     /// <summary>
-    /// A cell of a panel (tblCells).
+    /// A cell of a panel: a CellNum of its devices (tblDevices).
     /// </summary>
     public class Cell
     {
         public byte CellNumber { get; set; }
         public byte PanelAddress { get; set; }
-        public string Description { get; set; }
     }
 
     /// <summary>

@@ -6,7 +6,8 @@ using DataAccessLayer;
 namespace ControlMatrix.ViewModels
 {
     /// <summary>
-    /// The cells of the panel shown in the cell view: the current panel or another network node.
+    /// The cells of the panel shown in the cell view (the current panel or another network node):
+    /// those its loop devices are put in, tblDevices.CellNum.
     /// </summary>
     public class CellViewModel
     {
@@ -32,14 +33,13 @@ namespace ControlMatrix.ViewModels
         public void LoadCells()
         {
             DataSet ds = DataAccessLayerFactory.GetDataAccessLayer().ExecuteDataSet(
-                "SELECT CellID, Description FROM tblCells WHERE PanelID = ? AND NetworkType = ? ORDER BY CellID",
+                "SELECT DISTINCT CellNum FROM tblDevices WHERE PanelID = ? AND NetworkType = ? AND CellNum <> 0 ORDER BY CellNum",
                 _ntwPanelID, FirePanel.CurrentPanel.NetworkType);
             foreach (DataRow row in ds.Tables["Table"].Rows)
             {
                 Cells.Add(new Cell
                 {
-                    CellNumber = (byte)row["CellID"],
-                    Description = row["Description"].ToString(),
+                    CellNumber = (byte)row["CellNum"],
                     PanelAddress = PanelAddress
                 });
             }

@@ -225,16 +225,6 @@ CREATE TABLE tblTODPrograms (
 );
 
 -- ----------------------------------------------------------------------------
--- tblCells: the cells of each panel, as the cause and effect editor offers them.
--- ----------------------------------------------------------------------------
-CREATE TABLE tblCells (
-    PanelID TINYINT,
-    NetworkType TINYINT,
-    CellID TINYINT,
-    Description TEXT(32)
-);
-
--- ----------------------------------------------------------------------------
 -- tblVirtualOutputs: the virtual outputs of each panel (VopID 1..512).
 -- VopType: 0 inactive, 1 sounder, 2 control.
 -- ----------------------------------------------------------------------------

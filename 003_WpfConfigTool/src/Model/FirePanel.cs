@@ -440,7 +440,7 @@ namespace WpfConfigTool.Model
             try
             {
                 dal.BeginTransaction();
-                foreach (string table in new[] { "tblPanels", "tblDisplayFilter", "tblPanelAccessKey", "tblCeRules", "tblCells" }.Concat(SettingsTables).Concat(DeviceTables))
+                foreach (string table in new[] { "tblPanels", "tblDisplayFilter", "tblPanelAccessKey", "tblCeRules" }.Concat(SettingsTables).Concat(DeviceTables))
                 {
                     PanelTables.Delete(dal, table, PanelID);
                 }
