@@ -915,22 +915,14 @@ namespace ControlMatrix.ViewModels
         }
 
         /// <summary>
-        /// True when the panel's VdS card (tblVdSCardSettings) is fitted; it drives sounder
-        /// circuits 3 and 4.
+        /// True when the panel's VdS card (tblRemoteFireOptions.CardPresent) is fitted; it drives
+        /// sounder circuits 3 and 4.
         /// </summary>
         public bool IsVdSCardPresent()
         {
-            DataAccessLayerBaseClass dataAccess = DataAccessLayerFactory.GetDataAccessLayer();
-            foreach (DataRow table in dataAccess.GetTables().Rows)
-            {
-                if (table[2].ToString() == "tblVdSCardSettings")
-                {
-                    object present = dataAccess.ExecuteScalar("SELECT VdSCardPresent FROM tblVdSCardSettings WHERE PanelID = ? AND NetworkType = ?",
-                                                              FirePanel.CurrentPanel.PanelID, FirePanel.CurrentPanel.NetworkType);
-                    return present is bool && (bool)present;
-                }
-            }
-            return false;
+            object present = DataAccessLayerFactory.GetDataAccessLayer().ExecuteScalar("SELECT CardPresent FROM tblRemoteFireOptions WHERE PanelID = ? AND NetworkType = ?",
+                                                                                      FirePanel.CurrentPanel.PanelID, FirePanel.CurrentPanel.NetworkType);
+            return present is bool && (bool)present;
         }
 
         /// <summary>
