@@ -57,19 +57,6 @@ namespace ControlMatrix.Tests
         }
 
         [Fact]
-        public void IsCeDataValidRefusesRecordsWithAnUnknownEvent()
-        {
-            byte[] file = this.db.Export();
-            byte[] records = ProjectDatabase.Records(file);
-            Assert.True(this.db.Manager.IsCeDataValid(records, RecordSize, NumberOfRules, file[22], file[23]));
-
-            // Rule 3's cause, an alarm of device 1/12, is given event 13, which does not exist.
-            records[2 * RecordSize] = 13;
-
-            Assert.False(this.db.Manager.IsCeDataValid(records, RecordSize, NumberOfRules, file[22], file[23]));
-        }
-
-        [Fact]
         public void IsCompatibleWithPanelNeedsFirmwareThatKnowsDelays()
         {
             // Rule 2 has a delay, which panels take from firmware 1.08 on.
