@@ -39,6 +39,7 @@ namespace ControlMatrix.Tests
         {
             byte[] file = this.db.Export();
             byte[] records = ProjectDatabase.Records(file);
+            Assert.True(this.db.Manager.IsCeDataValid(records, RecordSize, NumberOfRules, file[22], file[23]));
             records[(rule * RecordSize) + offset] = value;
 
             Assert.False(this.db.Manager.IsCeDataValid(records, RecordSize, NumberOfRules, file[22], file[23]));
