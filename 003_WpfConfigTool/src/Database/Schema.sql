@@ -30,7 +30,8 @@ CREATE TABLE tblPanels (
 );
 
 -- ----------------------------------------------------------------------------
--- tblPanelOptions: options of each panel (WpfConfigTool.Model.PanelSettings).
+-- tblPanelOptions: options of each panel (WpfConfigTool.Model.PanelSettings), then its
+-- pulse options (WpfConfigTool.Model.PulseOptions).
 -- ----------------------------------------------------------------------------
 CREATE TABLE tblPanelOptions (
     PanelID TINYINT,
@@ -47,7 +48,10 @@ CREATE TABLE tblPanelOptions (
     OperationMode TINYINT DEFAULT 0,
     LocalDisableTimeout TINYINT DEFAULT 0,
     PreventLocalSilence BIT DEFAULT 0,
-    MaxBroadcastRetry TINYINT DEFAULT 0
+    MaxBroadcastRetry TINYINT DEFAULT 0,
+    SynchronizeSounders BIT DEFAULT 0,
+    ON_Period TINYINT DEFAULT 0,
+    OFF_Period TINYINT DEFAULT 0
 );
 
 -- ----------------------------------------------------------------------------

@@ -28,6 +28,11 @@ namespace WpfConfigTool.Model
         /// </summary>
         private static readonly string[] DeviceTables = { "tblDevices", "tblModuleSpec", "tblSensorSpec", "tblZoneReference" };
 
+        /// <summary>
+        /// The columns of tblPanelOptions that hold the pulse options.
+        /// </summary>
+        private static readonly string[] PulseOptionFields = { "SynchronizeSounders", "ON_Period", "OFF_Period" };
+
         public FirePanel()
         {
             Description = string.Empty;
@@ -218,6 +223,19 @@ namespace WpfConfigTool.Model
         }
 
         /// <summary>
+        /// Reads the pulse options from the panel's row of tblPanelOptions; without one they stay
+        /// as they are.
+        /// </summary>
+        public void LoadPulseOptions()
+        {
+            DataRowCollection rows = PanelTables.Select("tblPanelOptions", PanelID, NetworkType, null);
+            if (rows.Count > 0)
+            {
+                PanelTables.LoadFields(PulseOptions, PulseOptionFields, rows[0]);
+            }
+        }
+
+        /// <summary>
         /// Builds NetworkZones from the network zones of the panel's devices, with their references.
         /// </summary>
         public void LoadNetworkZones()
@@ -378,6 +396,8 @@ namespace WpfConfigTool.Model
                 if (PanelSettings != null)
                 {
                     PanelSettings.Save(dal, PanelID, NetworkType);
+                    dal.ExecuteQuery("UPDATE tblPanelOptions SET SynchronizeSounders=?, ON_Period=?, OFF_Period=? WHERE PanelID=?",
+                                     PulseOptions.SynchronizeSounders, PulseOptions.ON_Period, PulseOptions.OFF_Period, PanelID);
                 }
                 if (CommsCardSetting != null)
                 {

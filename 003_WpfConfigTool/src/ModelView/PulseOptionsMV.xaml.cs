@@ -46,8 +46,8 @@ namespace WpfConfigTool.ModelView
             if (_panel != null)
             {
                 System.Windows.Data.Binding value = new System.Windows.Data.Binding();
-                // TwoWay makes each edit write straight into the panel's stored PulseOptions.
-                // There is no separate save step.
+                // TwoWay makes each edit write straight into the panel's PulseOptions, which
+                // FirePanel.Save stores with the panel's options.
                 value.Mode = System.Windows.Data.BindingMode.TwoWay;
                 value.Source = _panel.PulseOptions;
                 value.Path = new PropertyPath("SynchronizeSounders");

@@ -706,6 +706,7 @@ namespace WpfConfigTool.ViewModels
                 panel.PanelSettings = new PanelSettings(panel.PanelID, panel.NetworkType, panel.PanelType);
                 panel.VdSCardSettings = new VdSCardSettings(panel.PanelID, panel.NetworkType, panel.PanelType);
                 panel.CommsCardSetting = new CommsCardSettings(panel.PanelID, panel.NetworkType, panel.PanelType);
+                panel.LoadPulseOptions();
                 panel.Users = panel.LoadUsers(panel.PanelID, panel.NetworkType);
                 panel.TODPrograms = panel.LoadTODPrograms(panel.PanelID, panel.NetworkType);
                 panel.TVPrograms = panel.LoadTVPrograms(panel.PanelID, panel.NetworkType);
