@@ -365,6 +365,14 @@ namespace WpfConfigTool.Model
                 {
                     object lastId = dal.ExecuteScalar("SELECT MAX(PanelID) FROM tblPanels");
                     PanelID = (byte)((lastId == null ? 0 : Convert.ToInt32(lastId)) + 1);
+
+                    // The access keys, display filters and loop thresholds saved before the panel
+                    // had its ID are under PanelID 0; they move to it.
+                    foreach (string table in new[] { "tblPanelAccessKey", "tblDisplayFilter" })
+                    {
+                        dal.ExecuteQuery(string.Format("UPDATE {0} SET PanelID=? WHERE PanelID=?", table), PanelID, (byte)0);
+                    }
+                    dal.ExecuteQuery("UPDATE tblLoopResistanceThresholds SET PanelId=? WHERE PanelId=?", (int)PanelID, 0);
                 }
 
                 byte networkType = IsNetworked ? (NetworkType == 0 ? (byte)2 : NetworkType) : (byte)0;
