@@ -7,8 +7,8 @@ namespace WpfConfigTool.Tests
     using Xunit;
 
     /// <summary>
-    /// The project's panels in the database: saved, listed and deleted, with their settings and
-    /// maintenance details. PanelViewModel (which lists them for the Project View) cannot load
+    /// The project's panels in the database: saved, listed and deleted, with their settings, access
+    /// keys and maintenance details. PanelViewModel (which lists them for the Project View) cannot load
     /// under Mono, so the list is read with its query.
     /// </summary>
     [Collection("Project")]
@@ -37,8 +37,14 @@ namespace WpfConfigTool.Tests
             first.TVPrograms[2].Tone = 5;
             first.SoftKeys[0].FunctionID = 3;
             first.SoftKeys[0].Name = "Lights";
+            first.PulseOptions.SynchronizeSounders = true;
+            first.PulseOptions.ON_Period = 3;
+            first.PulseOptions.OFF_Period = 7;
+            // PanelConfig's Save saves the access keys before the panel, while a new one's PanelID is still 0.
+            new PanelAccessKeyVM { KeyReset = PanelAccessSecurityLevel.Level2 }.Save();
             Assert.True(first.Save());
             FirePanel second = ProjectDatabase.NewPanel("Second");
+            Assert.Equal(PanelAccessSecurityLevel.Level1, new PanelAccessKeyVM().KeyReset);
             Assert.True(second.Save());
 
             Assert.True(first.PanelID != 0 && second.PanelID > first.PanelID);
@@ -56,6 +62,10 @@ namespace WpfConfigTool.Tests
             Assert.Equal(5, FirePanel.CurrentPanel.LoadTVPrograms(first.PanelID, 0)[2].Tone);
             SoftKey key = FirePanel.CurrentPanel.LoadSoftKeys(first.PanelID, 0)[0];
             Assert.Equal(new object[] { (byte)3, "Lights" }, new object[] { key.FunctionID, key.Name });
+            FirePanel.CurrentPanel.LoadPulseOptions();
+            PulseOptions pulse = FirePanel.CurrentPanel.PulseOptions;
+            Assert.Equal(new object[] { true, (byte)3, (byte)7 }, new object[] { pulse.SynchronizeSounders, pulse.ON_Period, pulse.OFF_Period });
+            Assert.Equal(PanelAccessSecurityLevel.Level2, new PanelAccessKeyVM().KeyReset);
 
             Assert.True(first.Delete());
             Assert.Equal(new[] { "Second" }, ListPanels(first.PanelID, second.PanelID).Select(row => (string)row[0]));
