@@ -2958,6 +2958,15 @@ namespace WpfConfigTool {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to min.
+        /// </summary>
+        public static string txtMin {
+            get {
+                return ResourceManager.GetString("txtMin", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Min Fault.
         /// </summary>
         public static string txtMinFault {
@@ -3192,6 +3201,15 @@ namespace WpfConfigTool {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Panel function.
+        /// </summary>
+        public static string txtPanelFunction {
+            get {
+                return ResourceManager.GetString("txtPanelFunction", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Panel Name.
         /// </summary>
         public static string txtPanelName {
@@ -3251,6 +3269,15 @@ namespace WpfConfigTool {
         public static string txtPrevent {
             get {
                 return ResourceManager.GetString("txtPrevent", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Prevent local silence.
+        /// </summary>
+        public static string txtPreventLocalSilence {
+            get {
+                return ResourceManager.GetString("txtPreventLocalSilence", resourceCulture);
             }
         }
         
