@@ -28,6 +28,11 @@ namespace WpfConfigTool.Model
         /// </summary>
         private static readonly string[] DeviceTables = { "tblDevices", "tblModuleSpec", "tblSensorSpec", "tblZoneReference" };
 
+        /// <summary>
+        /// The columns of tblPanelOptions that hold the pulse options.
+        /// </summary>
+        private static readonly string[] PulseOptionFields = { "SynchronizeSounders", "ON_Period", "OFF_Period" };
+
         public FirePanel()
         {
             Description = string.Empty;
@@ -218,6 +223,19 @@ namespace WpfConfigTool.Model
         }
 
         /// <summary>
+        /// Reads the pulse options from the panel's row of tblPanelOptions; without one they stay
+        /// as they are.
+        /// </summary>
+        public void LoadPulseOptions()
+        {
+            DataRowCollection rows = PanelTables.Select("tblPanelOptions", PanelID, NetworkType, null);
+            if (rows.Count > 0)
+            {
+                PanelTables.LoadFields(PulseOptions, PulseOptionFields, rows[0]);
+            }
+        }
+
+        /// <summary>
         /// Builds NetworkZones from the network zones of the panel's devices, with their references.
         /// </summary>
         public void LoadNetworkZones()
@@ -347,6 +365,14 @@ namespace WpfConfigTool.Model
                 {
                     object lastId = dal.ExecuteScalar("SELECT MAX(PanelID) FROM tblPanels");
                     PanelID = (byte)((lastId == null ? 0 : Convert.ToInt32(lastId)) + 1);
+
+                    // The access keys, display filters and loop thresholds saved before the panel
+                    // had its ID are under PanelID 0; they move to it.
+                    foreach (string table in new[] { "tblPanelAccessKey", "tblDisplayFilter" })
+                    {
+                        dal.ExecuteQuery(string.Format("UPDATE {0} SET PanelID=? WHERE PanelID=?", table), PanelID, (byte)0);
+                    }
+                    dal.ExecuteQuery("UPDATE tblLoopResistanceThresholds SET PanelId=? WHERE PanelId=?", (int)PanelID, 0);
                 }
 
                 byte networkType = IsNetworked ? (NetworkType == 0 ? (byte)2 : NetworkType) : (byte)0;
@@ -378,6 +404,8 @@ namespace WpfConfigTool.Model
                 if (PanelSettings != null)
                 {
                     PanelSettings.Save(dal, PanelID, NetworkType);
+                    dal.ExecuteQuery("UPDATE tblPanelOptions SET SynchronizeSounders=?, ON_Period=?, OFF_Period=? WHERE PanelID=?",
+                                     PulseOptions.SynchronizeSounders, PulseOptions.ON_Period, PulseOptions.OFF_Period, PanelID);
                 }
                 if (CommsCardSetting != null)
                 {
