@@ -1221,16 +1221,16 @@ namespace WpfConfigTool
                 if (success)
                 {
                     if (FirePanel.CurrentPanel.PanelSettings.NumberOfLoops == 2)
-                        success = _loopViewModel.CreateConfigFile(2, Path.Combine(folder, @"LoopDevices1.cfg"), 1.07);
+                        success = _loopViewModel.CreateConfigFile(2, Path.Combine(folder, @"LoopDevices2.cfg"), 1.07);
                 }
                 if (success)
                 {
-                    success = _loopViewModel.CreateDtConfigFile(1, Path.Combine(folder, @"LoopDevices1.cfg"));
+                    success = _loopViewModel.CreateDtConfigFile(1, Path.Combine(folder, @"DevicesTextL1.cfg"));
                 }
                 if (success)
                 {
                     if (FirePanel.CurrentPanel.PanelSettings.NumberOfLoops == 2)
-                        success = _loopViewModel.CreateDtConfigFile(2, Path.Combine(folder, @"LoopDevices1.cfg"));
+                        success = _loopViewModel.CreateDtConfigFile(2, Path.Combine(folder, @"DevicesTextL2.cfg"));
                 }
                 Mouse.OverrideCursor = Cursors.Arrow;
                 if (success)

@@ -775,8 +775,17 @@ namespace WpfConfigTool.ViewModels
 
 			dev.SensorParams.TypeOption = typeOption;
 
-			dev.SensorParams.AlarmLev = databuffer[12];
-			dev.SensorParams.PrealarmLev = databuffer[13];
+			// For type code 8 these bytes hold the gas profile and calibration, as CreateConfigFile writes them.
+			if (dev.DevTypeCode == 8)
+			{
+				dev.SensorParams.GasProfileNumber = databuffer[12];
+				dev.SensorParams.CalibRationValue = databuffer[13];
+			}
+			else
+			{
+				dev.SensorParams.AlarmLev = databuffer[12];
+				dev.SensorParams.PrealarmLev = databuffer[13];
+			}
 
 			dev.SensorParams.AWACgroups = databuffer[14];
 			dev.SensorParams.AlarmDelay = databuffer[15];
@@ -3004,7 +3013,7 @@ namespace WpfConfigTool.ViewModels
 									else
 									{
 										// move to channel (index greater then zero)
-										if (subAddress <= imod.Channels.Count)
+										if (subAddress - 2 < imod.Channels.Count)
 										{
 											// Example: sub address 3 goes to Channels[1].
 											imod.Channels[subAddress - 2].DeviceText = sText;
