@@ -771,7 +771,7 @@ namespace WpfConfigTool {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Network zone {0} is already configured on another panel..
+        ///   Looks up a localized string similar to Network zone {0} is already configured..
         /// </summary>
         public static string msgAlreadyConfigured {
             get {

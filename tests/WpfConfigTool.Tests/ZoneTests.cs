@@ -80,6 +80,27 @@ namespace WpfConfigTool.Tests
         }
 
         [Fact]
+        public void NetworkZoneTypedIntoTheGridIsKeptAfterReopening()
+        {
+            FirePanel panel = ProjectDatabase.NewPanel("Typed network zones", 4);
+            panel.PanelSettings.UseNetworkZones = true;
+            panel.NtwZoneMap.Add(2, 7);
+            Assert.True(panel.Save());
+            ZoneViewModel zones = new ZoneViewModel();
+            zones.InitializeZones();
+
+            // Network zone 7 cleared in the grid's NetworkZone column, saved, and the map read again
+            // as opening the panel reads it. A zone with a number is stored through Zone.SaveZone,
+            // whose lookup shows a WPF warning, so Mono saves only zones cleared to 0.
+            zones.Zones[1].NetworkZone = 0;
+            Assert.True(zones.SaveZoneConfig());
+            panel.LoadNtwZoneMap();
+            ZoneViewModel reopened = new ZoneViewModel();
+            reopened.InitializeZones();
+            Assert.Equal(new[] { 0, 0, 0, 0 }, reopened.Zones.Select(zone => zone.NetworkZone));
+        }
+
+        [Fact]
         public void LocalZoneReferencesFollowTheZoneRules()
         {
             ProjectDatabase.NewPanel("Local");

@@ -221,7 +221,8 @@ namespace WpfConfigTool.ViewModels
 
         /// <summary>
         /// Stores every zone in tblZoneReference, and a changed network zone map in tblNtwZoneMap,
-        /// in one transaction. Returns false when a zone could not be stored.
+        /// in one transaction; network zones typed into the zone grid go onto the map first.
+        /// Returns false when a zone could not be stored.
         /// </summary>
         public bool SaveZoneConfig()
         {
@@ -233,7 +234,7 @@ namespace WpfConfigTool.ViewModels
                 dataAccess.BeginTransaction();
                 foreach (Zone zone in _zones)
                 {
-                    if (!zone.SaveZone(dataAccess))
+                    if (!SetTypedNetworkZone(zone) || !zone.SaveZone(dataAccess))
                     {
                         result = false;
                     }
@@ -290,7 +291,9 @@ namespace WpfConfigTool.ViewModels
             FirePanel panel = FirePanel.CurrentPanel;
             int ntwZone = zone.NetworkZone;
             NetworkZone networkZone = panel.NetworkZones.FirstOrDefault(item => item.NtwZone == ntwZone);
-            if (networkZone != null && networkZone.NtwZoneReferences.Any())
+            object devices = DataAccessLayerFactory.GetDataAccessLayer().ExecuteScalar(
+                "SELECT COUNT(*) FROM tblDevices WHERE PanelID = ? AND NetworkZoneNum = ?", panel.PanelID, ntwZone);
+            if ((int)devices != 0)
             {
                 ShowMessage(string.Format(ConfigStrings.msgNtwZoneInUse, ntwZone), ConfigStrings.txtWarning);
                 return;
@@ -356,6 +359,31 @@ namespace WpfConfigTool.ViewModels
             panel.ZoneMapHasChanged = true;
             panel.HasChanged = true;
             ZonesHaveChanged = true;
+        }
+
+        /// <summary>
+        /// Carries a network zone typed into the zone grid onto the panel's map at the zone's
+        /// index; 0 takes the index off the map. A number mapped at another index is refused.
+        /// </summary>
+        private bool SetTypedNetworkZone(Zone zone)
+        {
+            FirePanel panel = FirePanel.CurrentPanel;
+            int ntwZone;
+            panel.NtwZoneMap.TryGetValue(zone.ZoneNumber, out ntwZone);
+            if (!zone.IsNetwork || zone.NetworkZone == ntwZone)
+            {
+                return true;
+            }
+            if (panel.NtwZoneMap.ContainsValue(zone.NetworkZone))
+            {
+                ShowMessage(string.Format(ConfigStrings.msgAlreadyConfigured, zone.NetworkZone), ConfigStrings.txtWarning);
+                return false;
+            }
+
+            panel.NtwZoneMap.Remove(zone.ZoneNumber);
+            SetMapPosition(zone.NetworkZone, zone.ZoneNumber);
+            panel.ZoneMapHasChanged = true;
+            return true;
         }
 
         private void SetMapPosition(int ntwZone, byte position)
