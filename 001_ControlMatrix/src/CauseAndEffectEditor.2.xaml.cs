@@ -732,7 +732,7 @@ public partial class CauseAndEffectEditor
                 e.CanExecute = _ruleVM.IsZoneOrCellActivated(selectedIndex);
                 this.cmbOutputDevTypes.IsEnabled = e.CanExecute;
 
-                e.CanExecute = _ruleVM.IsNonfireOrTrueInput(selectedIndex);
+                e.CanExecute = e.CanExecute && _ruleVM.IsNonfireOrTrueInput(selectedIndex);
                 this.cmbOutputDevTypes.IsEnabled = e.CanExecute;
 
             }
@@ -903,8 +903,8 @@ public partial class CauseAndEffectEditor
             if (rulenum != -1)
             {
                 e.CanExecute = _ruleVM.IsTimeOfDaySet(rulenum);
-                e.CanExecute = _ruleVM.IsNotdayNight(rulenum) ;
-                e.CanExecute = _ruleVM.IsNonfireOrTrueInput(rulenum);
+                e.CanExecute = e.CanExecute && _ruleVM.IsNotdayNight(rulenum) ;
+                e.CanExecute = e.CanExecute && _ruleVM.IsNonfireOrTrueInput(rulenum);
                 CbeRulesGrid.SelectedIndex = rulenum;
 
             }
