@@ -232,10 +232,8 @@ namespace ControlMatrix
 
                     foreach (string file in filePath)
                     {
-                        // The folder path plus one separator is removed, which leaves the bare
-                        // file name. This relies on GetFiles returning paths that start with the
-                        // folder as it was selected.
-                        string fileName = file.Substring(folder.Length + 1);
+                        // Only the bare file name is kept from the full path.
+                        string fileName = System.IO.Path.GetFileName(file);
                         
                         try
                         {
@@ -373,7 +371,7 @@ namespace ControlMatrix
 
                     foreach (string file in filePath)
                     {
-                        string fileName = file.Substring(folder.Length+1);
+                        string fileName = System.IO.Path.GetFileName(file);
                         // Only the file names that the view model accepts are read. They are read
                         // one at a time, in the order GetFiles returns them.
                         if(_ruleVM.IsValidConfigFilename(fileName))
