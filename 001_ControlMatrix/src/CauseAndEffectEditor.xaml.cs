@@ -357,8 +357,8 @@ namespace ControlMatrix
         }
 
         /// <summary>
-        /// The close is never cancelled. Answering No closes the window without saving and leaves
-        /// DialogResult unset.
+        /// The close is cancelled only when a save fails. Answering No closes the window without
+        /// saving and leaves DialogResult unset.
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
@@ -378,7 +378,10 @@ namespace ControlMatrix
                         DialogResult = true;
                     }
                     else
+                    {
                         DialogResult = false;
+                        e.Cancel = true;
+                    }
                     Mouse.OverrideCursor = Cursors.Arrow;
                 }
             }
@@ -406,12 +409,9 @@ namespace ControlMatrix
                 IsModule = d.IsModule;
                 IsSounder = d.IsSounder();
                 
-                // IndicateOutputChannel is only ever set to true here, never cleared. Selecting a
-                // later device that does not match keeps the earlier value.
-                if (d.Channel == 1 && IsOutputDevice)
-                {
-                    IndicateOutputChannel = true;
-                }
+                // IndicateOutputChannel is set for every device selection, so a later device that
+                // does not match clears it.
+                IndicateOutputChannel = d.Channel == 1 && IsOutputDevice;
 
             }
             else if (tv.SelectedItem.GetType() == typeof(Channel))
