@@ -250,7 +250,7 @@ namespace WpfConfigTool.Communications
 #pragma warning disable
             catch (IOException ex)
             {
-                MessageBox.Show(Application.Current.MainWindow, ex.Message);
+                Application.Current.Dispatcher.Invoke(new Action(() => MessageBox.Show(Application.Current.MainWindow, ex.Message)));
             }
 #pragma warning restore
             finally
@@ -908,9 +908,9 @@ namespace WpfConfigTool.Communications
                 bool found = false;
                 int first = 0, last;
                 // Addresses 1 to 125 are scanned; bit 0 is ignored. A run is written when the
-                // first clear bit after it is found.
-                for (int j = 1; j <= 125; j++)
-                    if (BitSet(list, j))
+                // first clear bit after it is found, or when the scan passes address 125.
+                for (int j = 1; j <= 126; j++)
+                    if (j <= 125 && BitSet(list, j))
                     {
                         if (!found)
                         {
