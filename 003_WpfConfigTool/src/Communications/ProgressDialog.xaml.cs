@@ -57,24 +57,26 @@ namespace WpfConfigTool.Communications
                 // A new Thread is a foreground thread by default, so it keeps running until the
                 // worker returns, even after the dialog closes.
                 Thread t = new Thread(() => {_worker(this);});
+                _isRunning = true;
                 t.Start();
             }
         }
 
         /// <summary>
-        /// Closing is refused while _isRunning is set; otherwise the result is true unless Stop was
-        /// pressed.
+        /// A close while the worker runs is refused once and stops the worker; the result is true
+        /// unless the transfer was stopped.
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            if (_isRunning)
+            if (_isRunning && !_isCancelled)
             {
                 e.Cancel = true;
+                _isCancelled = true;
                 DialogResult = false;
+                return;
             }
 
-            if (!_isCancelled)
-                DialogResult = true;
+            DialogResult = !_isCancelled;
         }
 
         private void Disablecontrols()
@@ -124,6 +126,7 @@ namespace WpfConfigTool.Communications
                 return;
             }
             // stream controller will notify of ending thread via invoke 
+            _isRunning = false;
             progressBar1.Visibility = Visibility.Hidden;
             // A stopped transfer reports incomplete even though the worker did finish.
             if (_isCancelled)
