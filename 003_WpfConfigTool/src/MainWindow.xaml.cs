@@ -311,9 +311,8 @@ namespace WpfConfigTool
                     String lastTitle = string.Empty;
                     // Walks the back journal, discarding entries until one whose journal name ends
                     // in "Project View" is removed. RemoveBackEntry returns null once the journal
-                    // is empty, so the loop relies on that entry being present whenever the
-                    // product page is the back target.
-                    while (lastTitle != "Project View")
+                    // is empty, so the loop also stops once no back entry remains.
+                    while (lastTitle != "Project View" && NavigationService.CanGoBack)
                     {
                         // Path.GetFileName keeps only the text after the last path separator in
                         // the entry name, so a name carrying a path prefix still compares against
