@@ -344,8 +344,8 @@ namespace WpfConfigTool.Model
         internal void DeleteFromDb()
         {
             DataAccessLayerBaseClass driver = DataAccessLayerFactory.GetDataAccessLayer();
-            // Deletes every row with this Address, whatever its NetworkType or PanelID.
-            string Qry = string.Format("DELETE from tblNetworkSetting WHERE Address={0}", Address);
+            // Deletes the network node row (NetworkType=2) with this Address.
+            string Qry = string.Format("DELETE from tblNetworkSetting WHERE NetworkType=2 AND Address={0}", Address);
 
             try
             {
