@@ -84,12 +84,12 @@ namespace WpfConfigTool.Model
         }
 
         /// <summary>
-        /// The hash comes from object identity, so two devices that are equal here can still hash
-        /// differently in a hash-based collection.
+        /// The hash is built from the same fields that Equals compares, so equal devices hash alike
+        /// in a hash-based collection.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return unchecked((((((LoopNum * 31 + Address) * 31 + Channel) * 31 + (int)DevTypeCode) * 31 + (IsModule ? 1 : 0)) * 31 + ZoneNumber) * 31 + (int)ZoneRef);
         }
     }
 }
