@@ -243,12 +243,12 @@ namespace WpfConfigTool.ModelView
             while (reader.Read())
             {
 
-                // On the matching DevType, the next node read is taken to be the one that carries
-                // the Name attribute. Whitespace between elements would make GetAttribute return
-                // null.
+                // On the matching DevType, the next content node read is taken to be the one that
+                // carries the Name attribute. Whitespace between elements is skipped.
                 if (reader.NodeType == XmlNodeType.Element && reader.Name.Equals("DevType")&&reader.GetAttribute("Desc").Equals(_TypeName))
                 {
                     reader.Read();
+                    reader.MoveToContent();
                     _Itemcode = reader.GetAttribute("Name");
                     break;
                 }
