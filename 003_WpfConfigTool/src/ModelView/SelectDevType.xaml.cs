@@ -279,6 +279,11 @@ namespace WpfConfigTool.ModelView
 			// constructor's value.
 			if (IsSelected == true)
 			{
+				if (!IsAdvanced && (nbStartAddress.Value > 99 || EndAddress.Value > 99))
+				{
+					MessageBox.Show((string.Format("Specified address range ({0}-{1}) is not valid for CLIP device!\nPlease note the maximum limit of address 99.", nbStartAddress.Value.ToString(), EndAddress.Value.ToString())),"Device Type",MessageBoxButton.OK,MessageBoxImage.Hand);
+					return;
+				}
 				DialogResult = true;
 				End = EndAddress.Value;
 				ZoneNum = nbZoneNumber.Value;
