@@ -42,10 +42,10 @@ namespace WpfConfigTool.ModelView
             // keeps the program list from being filled twice.
             if (!_dataBindingSet)
             {
-                // Adds ten entries, "program 1" to "program 10". Combo index 0 to 9 is used
+                // Adds ten entries once, "program 1" to "program 10". Combo index 0 to 9 is used
                 // directly as the index into TODPrograms, so each panel must hold at least ten
                 // programs.
-                for (byte s = 1; s < 11; s++)
+                for (byte s = 1; s < 11 && this.cmbProgID.Items.Count < 10; s++)
                 {
                     string sName = string.Format(WpfConfigTool.ConfigStrings.txtProgram, s);
                     this.cmbProgID.Items.Add(sName);
