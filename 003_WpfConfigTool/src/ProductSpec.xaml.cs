@@ -22,6 +22,8 @@ namespace WpfConfigTool
 
         private PanelViewModel _panelViewModel;
 
+        private byte _boundAddress;
+
         public ProductSpec()
         {
             InitializeComponent();
@@ -179,6 +181,7 @@ namespace WpfConfigTool
                 // Binds SelectedValue rather than the index, because the combo holds byte
                 // addresses with gaps, not positions.
                 cmbAvailableAddresses.SetBinding(Selector.SelectedValueProperty, addressBinding);
+                _boundAddress = selectedPanel.Address;
                 #endregion
                 #region LCD Backlight Panel bindings
 
@@ -330,16 +333,17 @@ namespace WpfConfigTool
             }
 
             var combo = sender as ComboBox;
-            // The combo text is checked first because SelectedValue is unboxed straight to byte;
-            // with no text the old address stays 0, which matches no node from the 1 to 64 list.
+            // The combo text is checked first; with no text the old address stays 0, which
+            // matches no node from the 1 to 64 list.
             byte OldAddress = 0;
             if (!string.IsNullOrEmpty(combo.Text))
-                OldAddress = (byte)combo.SelectedValue;
+                OldAddress = _boundAddress;
 
             // Runs after the binding has written the new address to the panel, so
-            // CurrentPanel.Address already holds the new value while the combo still reports the
-            // old one here.
+            // CurrentPanel.Address already holds the new value; the previous one is kept in
+            // _boundAddress.
             byte NewAddress = FirePanel.CurrentPanel.Address;
+            _boundAddress = NewAddress;
 
             NetworkNode PreviousRemoteNode = _panelViewModel.NetworkSettings.FirstOrDefault(
              item => item.Address == OldAddress);
@@ -443,8 +447,8 @@ namespace WpfConfigTool
         }
 
         /// <summary>
-        /// With the box unchecked, a key press asks for confirmation. Yes marks the key handled, so
-        /// the checkbox does not toggle from this key.
+        /// With the box unchecked, a key press asks for confirmation. Yes checks the box and marks
+        /// the key handled; No keeps a toggling key from checking it.
         /// </summary>
         private void chkbUseNtwZones_PreviewKeyDown(object sender, KeyEventArgs e)
         {
@@ -462,9 +466,12 @@ namespace WpfConfigTool
 
                     if (MessageBox.Show( message.ToString(), ConfigStrings.txtWarning, MessageBoxButton.YesNo, MessageBoxImage.Hand)
                                 == MessageBoxResult.Yes)
+                    {
+                        chkb.IsChecked = true;
                         e.Handled = true;
+                    }
                     else
-                        e.Handled = false;
+                        e.Handled = e.Key == Key.Space || e.Key == Key.Enter;
                 }
             }
         }
