@@ -168,6 +168,7 @@ namespace WpfConfigTool.ViewModels
             {
                 string folder = updater.GetDialogInfo();
                 bool done = false;
+                bool allOk = true;
                 PanelViewModel panelVM = new PanelViewModel();
                 // Only nodes marked Transferred are rebuilt, one folder "Panel<address>" each
                 // under the chosen root. Directory.GetFiles throws if a node's folder does not
@@ -202,8 +203,8 @@ namespace WpfConfigTool.ViewModels
                         if ((panelVM.IsValidConfigFilename(fName)) && (!fName.Equals("PanelSettings.cfg")))
                         {
                             result = panelVM.ReadConfigFiles(fileName, true);
-                            // done ends up holding the outcome of the last panel only, so earlier
-                            // failures are not reported.
+                            // done holds the outcome of the current panel; allOk gathers the
+                            // outcome of every panel.
                             done = result;
                             if (!result)
                                 break;
@@ -220,11 +221,12 @@ namespace WpfConfigTool.ViewModels
                                        item.Address));
                         }
                     }
+                    allOk = allOk && result && done;
                 }
                 // OnFinished is called before the completion message, which is then routed to the
                 // UI thread.
                 updater.OnFinished();
-                OnRefreshConfigCompleted(done);
+                OnRefreshConfigCompleted(done && allOk);
             }
         }
 
@@ -235,10 +237,10 @@ namespace WpfConfigTool.ViewModels
         private void OnRefreshConfigCompleted(bool result)
         {
             // Make sure the execution occours in the main UI thread! 
-            if (Dispatcher.CurrentDispatcher.Thread != Thread.CurrentThread)
+            if (System.Windows.Application.Current.Dispatcher.Thread != Thread.CurrentThread)
             {
                 // The posted callback calls this method again so that the message box branch runs.
-                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new SendOrPostCallback((a) =>
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new SendOrPostCallback((a) =>
                 {
                     OnRefreshConfigCompleted(result);
                     return;
