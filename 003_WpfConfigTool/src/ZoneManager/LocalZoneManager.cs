@@ -146,8 +146,8 @@ namespace WpfConfigTool.ZoneManager
             foreach (PanelZone item in FirePanel.CurrentPanel.PanelZones)
             {
                 Dictionary<byte, ZoneDevice> repZoneDevices = new Dictionary<byte, ZoneDevice>();
-                // The filter has no PanelID condition, unlike the other queries.
-                string filter = string.Format("WHERE InternalZoneNum={0}", item.ZoneNumber);
+                // The filter is limited to the current panel, like the other queries.
+                string filter = string.Format("WHERE PanelID = {0} AND InternalZoneNum={1}", FirePanel.CurrentPanel.PanelID, item.ZoneNumber);
                 DataSet zoneMappingDs = GetZoneDevices(filter);
                 if (zoneMappingDs != null)
                 {
