@@ -289,7 +289,7 @@ namespace WpfConfigTool.ZoneManager
             else
             {
                 // this is a new panel
-                ntwZone = new NetworkZone(FirePanel.CurrentPanel.PanelID, 1, 1);
+                ntwZone = new NetworkZone(FirePanel.CurrentPanel.PanelID, ntwZoneNumber, 1);
             }
 
             // Under DE rules the zone type is fixed by its first device, and DeviceTypeMatches
@@ -451,7 +451,7 @@ namespace WpfConfigTool.ZoneManager
                 return allowAdd;
 
             // A zone without a type but with devices takes its type from its first device. The MCP
-            // type comes from the devCode passed in, not from the stored device's own code.
+            // type comes from the stored device's own code.
             if ((zone.NtwZoneType == ZoneType.Not_Defined) && (zone.NtwZoneReferences.Any()))
             {
                 if (!zone.NtwZoneReferences.First().Value.IsModule)
@@ -461,7 +461,8 @@ namespace WpfConfigTool.ZoneManager
                 else
                 {
                     zone.NtwZoneType = ZoneType.ModulesOnly;
-                    if ((devCode == 10) || (devCode == 30) || (devCode == 31))
+                    var firstCode = zone.NtwZoneReferences.First().Value.DevTypeCode;
+                    if ((firstCode == 10) || (firstCode == 30) || (firstCode == 31))
                     {
                         zone.NtwZoneType = ZoneType.MCPsOnly;
                     }
@@ -740,13 +741,13 @@ namespace WpfConfigTool.ZoneManager
 
             // Each zone is rebuilt from the database rows, so duplicates already saved are found
             // even if the objects in memory look fine. Reference 0 is skipped and so is never a
-            // duplicate. The filter does not limit rows by PanelID.
+            // duplicate. The filter limits rows to the current panel.
             foreach (KeyValuePair<byte, int> kvPair in FirePanel.CurrentPanel.NtwZoneMap)
             {
                 NetworkZone zone = new NetworkZone(FirePanel.CurrentPanel.PanelID, kvPair.Value, kvPair.Key);
 
                 // go dig out the devices in the zones for the current panel
-                string filter = string.Format("WHERE NetworkZoneNum={0}",zone.NtwZone);
+                string filter = string.Format("WHERE PanelID = {0} AND NetworkZoneNum={1}", FirePanel.CurrentPanel.PanelID, zone.NtwZone);
 
                 DataSet ds = GetZoneDevices(filter, dataAccess);
                 if (ds != null)
