@@ -244,7 +244,7 @@ namespace WpfConfigTool
                     lblTitle.Content = string.Format(ConfigStrings.txtZoneParam, 
                         _zoneViewModel.CurrentZone.ZoneNumber);
                 }
-                SetBindingForZoneDetails(ZonesDataGrid.SelectedIndex);  
+                SetBindingForZoneDetails(_zoneViewModel.Zones.IndexOf(_zoneViewModel.CurrentZone));  
             }
         }
 
@@ -280,6 +280,7 @@ namespace WpfConfigTool
                 try
                 {
                     bool overlayForm = false;
+                    bool zonesImported = false;
                     string[] files = Directory.GetFiles(folderPath, "*.cfg");
                     if (files.GetLength(0) == 0)
                     {
@@ -298,13 +299,17 @@ namespace WpfConfigTool
                         if (_zoneViewModel.IsValidConfigFilename(filename))
                         {
                             Mouse.OverrideCursor = Cursors.Wait;   
-                            // Each valid file overwrites the flag, so after the loop it holds the
-                            // result of the last file read.
-                            ZoneViewModel.ZonesHaveChanged = _zoneViewModel.ReadConfigFiles(file);
+                            // A file that reads successfully marks the zones changed; a file that
+                            // fails leaves the flag as it was.
+                            if (_zoneViewModel.ReadConfigFiles(file))
+                            {
+                                ZoneViewModel.ZonesHaveChanged = true;
+                                zonesImported = true;
+                            }
                             Mouse.OverrideCursor = Cursors.Arrow;   
                         }
                     }
-                    if (ZoneViewModel.ZonesHaveChanged)
+                    if (zonesImported)
                     {
                         MessageBox.Show(ConfigStrings.msgCfgsImported);
                     }
@@ -562,10 +567,11 @@ namespace WpfConfigTool
 
         /// <summary>
         /// Any edit marks the zones changed. In network mode, an edit on a zone whose network zone
-        /// is 0 clears the flag again, including changes flagged earlier.
+        /// is 0 restores the flag to its value before the edit.
         /// </summary>
         private void Zones_SourceUpdated(object sender, DataTransferEventArgs e)
         {
+            bool hadChanges = ZoneViewModel.ZonesHaveChanged;
             ZoneViewModel.ZonesHaveChanged = true;
             FirePanel firePanel = FirePanel.CurrentPanel;
             
@@ -575,7 +581,7 @@ namespace WpfConfigTool
                 var zone = ZonesDataGrid.SelectedItem as Zone;
                 if (zone != null && zone.NetworkZone == 0)
                 {
-                    ZoneViewModel.ZonesHaveChanged = false;
+                    ZoneViewModel.ZonesHaveChanged = hadChanges;
                 }
             }
         }
@@ -643,12 +649,12 @@ namespace WpfConfigTool
                 new ControlMatrixManager(ConfigurationManager.AppSettings["ConnectionString"].ToString(),
                                             FirePanel.CurrentPanel.PanelID,
                                            FirePanel.CurrentPanel.NetworkType, 
-                                           FirePanel.CurrentPanel.PanelSettings.UseNetworkZones);
+                                           FirePanel.CurrentPanel.PanelSettings != null && FirePanel.CurrentPanel.PanelSettings.UseNetworkZones);
                                         
 
             // Panel cause-and-effect data is translated and stored once; the flag is cleared so
             // later opens use the stored rules.
-            if (FirePanel.CurrentPanel.ConfigData.UseConfigData_Ce)
+            if (FirePanel.CurrentPanel.ConfigData != null && FirePanel.CurrentPanel.ConfigData.UseConfigData_Ce)
             {
                 Mouse.OverrideCursor = Cursors.Wait; 
                 cmManager.TranslateRulesAndSave(FirePanel.CurrentPanel.ConfigData.CeDataBuffer,
