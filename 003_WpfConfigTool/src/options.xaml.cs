@@ -228,6 +228,7 @@ namespace WpfConfigTool
                 binding10.Source = currentPanel.VdSCardSettings;
                 binding10.Mode = BindingMode.TwoWay;
                 binding10.Path = new System.Windows.PropertyPath("Output2EOL");
+                binding10.NotifyOnSourceUpdated = true;
 
                 Remoutput2.SetBinding(ComboBox.SelectedIndexProperty, binding10);
 
