@@ -144,11 +144,11 @@ namespace WpfHistoricLog.Communications
             _isCancelled = true;
             // On a window shown with ShowDialog, setting DialogResult also closes it, which runs
             // Window_Closing.
-            this.DialogResult = true;
+            this.DialogResult = false;
 
             if (_autoClose == false)
             {
-                this.DialogResult = true;
+                this.DialogResult = false;
                 Thread.Sleep(600);
                 this.Close();
             }
