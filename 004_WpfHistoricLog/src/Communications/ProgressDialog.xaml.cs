@@ -97,6 +97,7 @@ namespace WpfHistoricLog.Communications
             // Started on Loaded so every control exists before the first callback. A new Thread is
             // a foreground thread by default and keeps the process alive until the worker returns.
             Thread thread = new Thread(new ThreadStart(MyThread));
+            _isRunning = true;
             thread.Start();
 
             #region local functions
@@ -110,15 +111,16 @@ namespace WpfHistoricLog.Communications
         private void Window_Closing(object sender, CancelEventArgs e)
         {
             //Disable close button fromm dialog
-            if (_isRunning)
+            if (_isRunning && !_isCancelled)
             {
                 e.Cancel = true;
+                _isCancelled = true;
                 this.DialogResult = false;
+                return;
             }
 
             // A close without a Stop click reports success to the ShowDialog caller.
-            if (_isCancelled == false)
-                this.DialogResult = true;
+            this.DialogResult = !_isCancelled;
         }
 
         /// <summary>
@@ -178,6 +180,7 @@ namespace WpfHistoricLog.Communications
                 return;
             }
 
+            _isRunning = false;
             progressBar1.Visibility = Visibility.Collapsed;
 
             // Only a Stop click sets this, so a worker that ends by itself is reported as
