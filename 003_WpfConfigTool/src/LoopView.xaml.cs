@@ -1173,7 +1173,7 @@ namespace WpfConfigTool
                     foreach (var file in cfgFiles)
                     {
                         // Strips the folder path and its separator to get the bare file name.
-                        string name = file.Substring(folder.Length + 1);
+                        string name = Path.GetFileName(file);
                         try
                         {
                             // Create the subfolder

@@ -383,7 +383,7 @@ namespace WpfConfigTool
                         {
                             // Strips the folder and its separator to leave the file name, e.g.
                             // C:\cfg\a.cfg becomes a.cfg.
-                            string name = s.Substring(database_path.Length + 1);
+                            string name = Path.GetFileName(s);
                             try
                             {
                                 // The backup folder is only created when at least one .cfg file
@@ -480,7 +480,7 @@ namespace WpfConfigTool
                 Mouse.OverrideCursor = Cursors.Wait;
                 foreach (string s in fileNames)
                 {
-                    string name = s.Substring(database_path.Length + 1);
+                    string name = Path.GetFileName(s);
                     // Files whose names the view model rejects are skipped without a message.
                     if (_panelViewModel.IsValidConfigFilename(name))
                     {

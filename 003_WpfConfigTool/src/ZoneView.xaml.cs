@@ -294,7 +294,7 @@ namespace WpfConfigTool
                     {
                         // Strips the folder and its separator from the full path, e.g. "C:\Data"
                         // plus "\LocalZone.cfg" leaves "LocalZone.cfg".
-                        string filename = file.Substring(folderPath.Length + 1);
+                        string filename = Path.GetFileName(file);
                         
                         if (_zoneViewModel.IsValidConfigFilename(filename))
                         {
@@ -362,7 +362,7 @@ namespace WpfConfigTool
                     string[] files = Directory.GetFiles(folderPath, "*.cfg");
                     foreach (string file in files)
                     {
-                        string filename = file.Substring(folderPath.Length + 1);
+                        string filename = Path.GetFileName(file);
                         try
                         {
                             // The backup folder is created as soon as any .cfg file exists, even

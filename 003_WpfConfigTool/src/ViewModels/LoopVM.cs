@@ -3996,7 +3996,7 @@ namespace WpfConfigTool.ViewModels
 						{
 							// Strips the folder and its separator; file names are then compared
 							// case-sensitively.
-							string shortFile = file.Substring(folderName.Length + 1);
+							string shortFile = Path.GetFileName(file);
 
 							// File names are fixed, and loop 2 is read only when the panel has two
 							// loops. result reflects the last file read.
@@ -4027,7 +4027,7 @@ namespace WpfConfigTool.ViewModels
 						Mouse.OverrideCursor = Cursors.Wait;
 						foreach (var file in files)
 						{
-							string shortFile = file.Substring(folderName.Length + 1);
+							string shortFile = Path.GetFileName(file);
 							// read text in sensors if we have any defined in a module
 							if (shortFile.Equals("DevicesTextL1.cfg"))
 							{
