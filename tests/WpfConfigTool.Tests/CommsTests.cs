@@ -114,12 +114,12 @@ namespace WpfConfigTool.Tests
         [Fact]
         public void NetworkNodesAreReadFromThePanel()
         {
-            PanelCommsManager comms = Connect(5, 1, 2, 3, 7);
+            PanelCommsManager comms = Connect(5, 1, 2, 3, 7, 125);
 
             Assert.True((bool)ProjectDatabase.Call(comms, "GetNetworkInfo"));
-            Assert.Equal("1-3,7", comms.NtwInfo);
+            Assert.Equal("1-3,7,125", comms.NtwInfo);
             ProjectDatabase.Call(comms, "GetNetworkNodes");
-            Assert.Equal(new byte[] { 1, 2, 3, 7 }, comms.GetTransferredItems().Select(node => node.Address));
+            Assert.Equal(new byte[] { 1, 2, 3, 7, 125 }, comms.GetTransferredItems().Select(node => node.Address));
 
             comms.SetNodeID(7);
             Assert.Equal(_panel.Node(7).DetailedVersion.Replace(",", ":"), comms.GetDetailedVersionInfo());

@@ -3,6 +3,7 @@ namespace WpfConfigTool.Tests
     using System.Linq;
     using DataAccessLayer;
     using WpfConfigTool.Model;
+    using WpfConfigTool.ZoneManager;
     using Xunit;
 
     /// <summary>
@@ -88,6 +89,43 @@ namespace WpfConfigTool.Tests
             DeviceCategory sensors = LoadLoop(1).DeviceCategories[0];
             Assert.Equal(1, Assert.Single(sensors.Devices).ZoneNumber);
             Assert.True(sensors.NeedsSaving);
+        }
+
+        /// <summary>
+        /// The duplicate check of the loop save (IsDataValid, whose messages are WPF boxes).
+        /// </summary>
+        [Fact]
+        public void TheSameZoneAndReferenceOnAnotherPanelIsNoDuplicate()
+        {
+            foreach (bool useNetworkZones in new[] { false, true })
+            {
+                FirePanel panel = null;
+                foreach (string name in new[] { "First", "Second" })
+                {
+                    panel = ProjectDatabase.NewPanel(name);
+                    panel.PanelSettings.UseNetworkZones = useNetworkZones;
+                    Assert.True(panel.Save());
+                    Loop loop = new Loop(1);
+                    loop.DeviceCategories[0].Devices.Add(new Device
+                    {
+                        LoopNum = 1, Address = 1, DevTypeCode = (uint)DeviceTypes.Type_S200_OPT, ZoneNumber = 6, ZoneRef = 1,
+                        SensorParams = new SensorDetails((byte)DeviceTypes.Type_S200_OPT, 1)
+                    });
+                    SaveLoop(loop);
+                }
+
+                if (useNetworkZones)
+                {
+                    panel.NtwZoneMap.Add(1, 6);
+                    panel.LoadNetworkZones();
+                    Assert.Equal(0, ProjectDatabase.Call(new NetworkZoneManager(), "DuplicateReferenceFound"));
+                }
+                else
+                {
+                    panel.LoadPanelZones();
+                    Assert.Equal((byte)0, ProjectDatabase.Call(new LocalZoneManager(), "DuplicateReferenceFound"));
+                }
+            }
         }
     }
 }

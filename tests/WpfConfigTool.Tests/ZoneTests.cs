@@ -158,6 +158,10 @@ namespace WpfConfigTool.Tests
             // With German referencing a sensor zone takes no module; without it any device joins.
             Assert.False(german.DeviceTypeMatches(1, true, (byte)DeviceTypes.Type_S200_MOD_1IP));
             Assert.True(zones.DeviceTypeMatches(1, true, (byte)DeviceTypes.Type_S200_MOD_1IP));
+
+            // A new panel's first network zone takes the number asked for, and the next device joins it.
+            ProjectDatabase.NewPanel("Network zone 5");
+            Assert.Equal(new uint[] { 1, 2 }, new[] { german.GetZoneReference(5, Sensor(1)), german.GetZoneReference(5, Sensor(2)) });
         }
     }
 }
