@@ -30,7 +30,7 @@ namespace WpfConfigTool.Converters
     /// Maps an int to Visibility: any non-zero value shows the element, zero or null hides it.
     /// </summary>
     [ValueConversion(typeof(int), typeof(Visibility))]
-    public class VisibilityConverter2 : IValueConverter
+    public class IntToVisibilityConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
