@@ -119,7 +119,7 @@ namespace WpfHistoricLog.Communications
                 return;
             }
 
-            // A close without a Stop click reports success to the ShowDialog caller.
+            // A close after the transfer ends reports success to the ShowDialog caller unless it was stopped.
             this.DialogResult = !_isCancelled;
         }
 
