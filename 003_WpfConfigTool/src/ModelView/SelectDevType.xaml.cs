@@ -249,18 +249,27 @@ namespace WpfConfigTool.ModelView
 			lblGeneric.Visibility = Visibility.Visible;
 			GenericName = theItemAttribute.OwnerElement.ParentNode.FirstChild.InnerText;
 			txtDescription.Text = GenericName;
-			if (!IsAdvanced)
+			// A range that does not fit rejects the selection, and Confirm stays disabled.
+			if (!AddressRangeFits())
 			{
-				// Non-advanced devices must keep both ends of the address range at or below 99,
-				// otherwise the selection is rejected and Confirm stays disabled.
-				if (nbStartAddress.Value > 99 || EndAddress.Value > 99)
-				{
-					IsSelected = false;
-					MessageBox.Show((string.Format("Specified address range ({0}-{1}) is not valid for CLIP device!\nPlease note the maximum limit of address 99.", nbStartAddress.Value.ToString(), EndAddress.Value.ToString())),"Device Type",MessageBoxButton.OK,MessageBoxImage.Hand);
-					return;
-				}
+				IsSelected = false;
+				return;
 			}
 			IsSelected = true;
+		}
+
+		/// <summary>
+		/// Non-advanced devices must keep both ends of the address range at or below 99; a range
+		/// above that is reported and refused.
+		/// </summary>
+		private bool AddressRangeFits()
+		{
+			if (!IsAdvanced && (nbStartAddress.Value > 99 || EndAddress.Value > 99))
+			{
+				MessageBox.Show((string.Format("Specified address range ({0}-{1}) is not valid for CLIP device!\nPlease note the maximum limit of address 99.", nbStartAddress.Value.ToString(), EndAddress.Value.ToString())),"Device Type",MessageBoxButton.OK,MessageBoxImage.Hand);
+				return false;
+			}
+			return true;
 		}
 
 		public static RoutedCommand ConfirmCmd = new RoutedCommand();
@@ -279,11 +288,8 @@ namespace WpfConfigTool.ModelView
 			// constructor's value.
 			if (IsSelected == true)
 			{
-				if (!IsAdvanced && (nbStartAddress.Value > 99 || EndAddress.Value > 99))
-				{
-					MessageBox.Show((string.Format("Specified address range ({0}-{1}) is not valid for CLIP device!\nPlease note the maximum limit of address 99.", nbStartAddress.Value.ToString(), EndAddress.Value.ToString())),"Device Type",MessageBoxButton.OK,MessageBoxImage.Hand);
+				if (!AddressRangeFits())
 					return;
-				}
 				DialogResult = true;
 				End = EndAddress.Value;
 				ZoneNum = nbZoneNumber.Value;
