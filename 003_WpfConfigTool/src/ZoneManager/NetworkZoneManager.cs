@@ -454,15 +454,15 @@ namespace WpfConfigTool.ZoneManager
             // type comes from the stored device's own code.
             if ((zone.NtwZoneType == ZoneType.Not_Defined) && (zone.NtwZoneReferences.Any()))
             {
-                if (!zone.NtwZoneReferences.First().Value.IsModule)
+                ZoneDevice first = zone.NtwZoneReferences.First().Value;
+                if (!first.IsModule)
                 {
                     zone.NtwZoneType = ZoneType.SensorsOnly;
                 }
                 else
                 {
                     zone.NtwZoneType = ZoneType.ModulesOnly;
-                    var firstCode = zone.NtwZoneReferences.First().Value.DevTypeCode;
-                    if ((firstCode == 10) || (firstCode == 30) || (firstCode == 31))
+                    if ((first.DevTypeCode == 10) || (first.DevTypeCode == 30) || (first.DevTypeCode == 31))
                     {
                         zone.NtwZoneType = ZoneType.MCPsOnly;
                     }
