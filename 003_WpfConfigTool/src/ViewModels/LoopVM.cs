@@ -5066,7 +5066,7 @@ namespace WpfConfigTool.ViewModels
 						AddNewDevices(devCat);
 						return;
 					}
-					ntw = false;
+					ntw = true;
 				}
 				else if (FirePanel.CurrentPanel.PanelSettings.UseGermanSettings)
 				{
