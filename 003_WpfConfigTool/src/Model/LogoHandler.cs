@@ -67,7 +67,7 @@ namespace WpfConfigTool.Model
                 // Convert image from bitmap to bin
                 using (BinaryWriter binWriter = new BinaryWriter(stream))
                 {
-                    ConvertBitmapToBin(binWriter);
+                    isAccepted = ConvertBitmapToBin(binWriter);
                     binWriter.Close();
                 }
             }
