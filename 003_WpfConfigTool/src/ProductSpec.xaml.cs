@@ -479,8 +479,8 @@ namespace WpfConfigTool
         #region Chkb Use Ntw Zones.
 
         /// <summary>
-        /// Asks before changing the zone setting. Yes on an unchecked box checks it directly and
-        /// returns without marking the click handled, so the click still reaches the checkbox.
+        /// Asks before changing the zone setting. The answer sets the box, so the click is marked
+        /// handled and does not toggle it again.
         /// </summary>
         private void chkbUseNtwZones_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
@@ -501,11 +501,12 @@ namespace WpfConfigTool
                                 == MessageBoxResult.Yes)
                     {
                         chkb.IsChecked = true;
+                        e.Handled = true;
                         return;
                     }
                     else
                     {
-                        e.Handled = false;
+                        e.Handled = true;
                     }
                 }
                 else
@@ -525,6 +526,7 @@ namespace WpfConfigTool
                         if (MessageBox.Show(message.ToString(), ConfigStrings.txtWarning, MessageBoxButton.YesNo, MessageBoxImage.Hand, MessageBoxResult.No)
                                     == MessageBoxResult.Yes)
                             chkbUseNtwZones.SetValue(ToggleButton.IsCheckedProperty, false);
+                        e.Handled = true;
                     }
                 }
             }
@@ -555,6 +557,7 @@ namespace WpfConfigTool
                                 == MessageBoxResult.Yes)
                     {
                         (sender as CheckBox).IsChecked = true;
+                        e.Handled = true;
 
                         // download zones and references for network
                         if (FirePanel.CurrentPanel.NetworkZones.Count == 0)
@@ -572,7 +575,7 @@ namespace WpfConfigTool
                         }
                     }
                     else
-                        e.Handled = false;
+                        e.Handled = e.Key == Key.Space || e.Key == Key.Enter;
                 }
             }
         }
@@ -597,6 +600,7 @@ namespace WpfConfigTool
                                 == MessageBoxResult.Yes)
                     {
                         (sender as CheckBox).IsChecked = true;
+                        e.Handled = true;
 
                         // download zones and references for network
                         if (FirePanel.CurrentPanel.NetworkZones.Count == 0)
@@ -613,7 +617,7 @@ namespace WpfConfigTool
                     }
                     else
                     {
-                        e.Handled = false;
+                        e.Handled = true;
                         return;
                     }
                 }
@@ -632,6 +636,7 @@ namespace WpfConfigTool
                         if (MessageBox.Show(message.ToString(), ConfigStrings.txtWarning, MessageBoxButton.YesNo, MessageBoxImage.Hand, MessageBoxResult.No)
                                     == MessageBoxResult.Yes)
                             chkbUseRefs.SetValue(ToggleButton.IsCheckedProperty, false);
+                        e.Handled = true;
                     }
                 }
             }
