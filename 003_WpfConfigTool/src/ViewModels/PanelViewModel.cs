@@ -1198,7 +1198,7 @@ namespace WpfConfigTool.ViewModels
             var offset = 0;
             var buffer = new byte[33792];
 
-            for (int i = 1; i < 126; i++)
+            for (int i = 1; i < 513; i++)
             {
                 var virtualOutput = item.Vops.FirstOrDefault(vOutput => vOutput.VopID == i);
                 if (virtualOutput != null)
