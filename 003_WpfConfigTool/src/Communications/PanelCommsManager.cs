@@ -241,10 +241,11 @@ namespace WpfConfigTool.Communications
                 xfer.FileClose();
                 if (!updater.IsInterrupted())
                 {
-                    WriteConfigFile(DownloadBuffer, filename);
+                    if (!WriteConfigFile(DownloadBuffer, filename))
+                        return;
                 }
                 // _progress counts files, not bytes; ReceiveConfiguration reports it against the
-                // file count in _total.
+                // file count in _total, and a file that was not saved is not counted.
                 _progress++;
             }
 #pragma warning disable
@@ -627,7 +628,7 @@ namespace WpfConfigTool.Communications
                     }
                     updater.RecordStepXofY(ConfigStrings.txtTransferring, Progress(), _total);
                 }
-                return true;
+                return _progress == _total;
             }
             finally
             {
@@ -704,7 +705,7 @@ namespace WpfConfigTool.Communications
                     }
                     updater.RecordStepXofY(ConfigStrings.txtTransferring, Progress(), _total);
                 }
-                return true;
+                return _progress == _total;
             }
             finally
             {
