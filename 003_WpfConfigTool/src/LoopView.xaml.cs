@@ -251,7 +251,7 @@ namespace WpfConfigTool
                 if (cmbInputFunction.Items.Contains(ConfigStrings.txtLocalSilence))
                     cmbInputFunction.Items.Remove(ConfigStrings.txtLocalSilence);
                 if (!cmbInputFunction.Items.Contains(ConfigStrings.txtNonLatchedFire))
-                    cmbInputFunction.Items.Remove(ConfigStrings.txtNonLatchedFire);
+                    cmbInputFunction.Items.Add(ConfigStrings.txtNonLatchedFire);
             }
             cmbInputFunction.Items.Refresh();
         }
