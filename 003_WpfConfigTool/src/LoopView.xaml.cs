@@ -1682,6 +1682,7 @@ namespace WpfConfigTool
                         {
                             nbZoneNumber.Value = e.OldValue;
                             e.Handled = true;
+                            return;
                         }
                         uint oldRef = currentChn.ZoneRef;
                         var zoneDevice = new ZoneDevice
