@@ -4317,7 +4317,7 @@ namespace WpfConfigTool.ViewModels
 						this._localZoneManager.FreeOldReference((byte)dev.ZoneNumber, (byte)dev.ZoneRef);
                         foreach (Channel channel in dev.Channels)
                         {
-                            this._localZoneManager.FreeOldReference((byte)dev.ZoneNumber, (byte)dev.ZoneRef);
+                            this._localZoneManager.FreeOldReference((byte)channel.ZoneNumber, (byte)channel.ZoneRef);
                         }
 					}
 				}
@@ -4364,10 +4364,18 @@ namespace WpfConfigTool.ViewModels
 					if (FirePanel.CurrentPanel.PanelSettings.UseNetworkZones)
 					{
 						this._ntwZoneManager.FreeOldReferenceFromNtwZone(currentDev.ZoneNumber, (byte)currentDev.ZoneRef);
+						foreach (Channel channel in currentDev.Channels)
+						{
+							this._ntwZoneManager.FreeOldReferenceFromNtwZone(channel.ZoneNumber, (byte)channel.ZoneRef);
+						}
 					}
 					else if (FirePanel.CurrentPanel.PanelSettings.UseGermanSettings)
 					{
 						this._localZoneManager.FreeOldReference((byte)currentDev.ZoneNumber, (byte)currentDev.ZoneRef);
+						foreach (Channel channel in currentDev.Channels)
+						{
+							this._localZoneManager.FreeOldReference((byte)channel.ZoneNumber, (byte)channel.ZoneRef);
+						}
 					}
 				}
 				LoopHasChanged = true;
