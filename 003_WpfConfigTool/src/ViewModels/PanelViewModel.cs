@@ -4241,9 +4241,9 @@ namespace WpfConfigTool.ViewModels
             // against devices stored for the current PanelID: below 1.07 the Id2000Optical to
             // Id2000Multifunction range, and below 1.09 the Id2000Extinguish type and device types
             // 49 to 50. Every version below 1.13 also runs the tblModuleSpec query for
-            // InputFunction 4. A zero count keeps the configuration compatible and a positive
-            // count makes the result false. A null scalar leaves the result unchanged, and the
-            // (int) casts need COUNT(*) as Int32.
+            // InputFunction 4 on modules other than the 20 mA types. A zero count keeps the
+            // configuration compatible and a positive count makes the result false. A null scalar
+            // leaves the result unchanged, and the (int) casts need COUNT(*) as Int32.
             var loopCompatible = false;
             if (panelVer >= 1.13)
             {
@@ -4334,7 +4334,7 @@ namespace WpfConfigTool.ViewModels
                     }
 
                     query = String.Format("SELECT COUNT(*) FROM tblModuleSpec WHERE PanelId = {0} "+
-                                          "AND ((DeviceType <>{1} OR DeviceType <>{2} OR DeviceType<>{3}) AND InputFunction=4)", 
+                                          "AND ((DeviceType <>{1} AND DeviceType <>{2} AND DeviceType<>{3}) AND InputFunction=4)", 
                                           FirePanel.CurrentPanel.PanelID,
                                           (int) ModuleTypes.Curr20ma,
                                           (int) ModuleTypes.MonitorCurr20ma,
