@@ -1908,7 +1908,7 @@ namespace WpfConfigTool
                                                 FirePanel.CurrentPanel.PanelID, FirePanel.CurrentPanel.NetworkType,
                                                 FirePanel.CurrentPanel.PanelSettings.UseNetworkZones);
                 
-                if (FirePanel.CurrentPanel.ConfigData.UseConfigData_Ce)
+                if (FirePanel.CurrentPanel.ConfigData != null && FirePanel.CurrentPanel.ConfigData.UseConfigData_Ce)
                 {
                     Mouse.OverrideCursor = Cursors.Wait;
                     cxm.TranslateRulesAndSave(FirePanel.CurrentPanel.ConfigData.CeDataBuffer,
