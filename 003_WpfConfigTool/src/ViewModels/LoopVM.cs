@@ -4495,7 +4495,7 @@ namespace WpfConfigTool.ViewModels
 							cat = 1;
 						}
 
-						zoneChanged = MoveToZone(dev, ztz.ZoneNum);
+						zoneChanged = MoveToZone(dev, n);
 						if(zoneChanged)
 						{
 							// must also update zone ref if is device and test for limits !!!
