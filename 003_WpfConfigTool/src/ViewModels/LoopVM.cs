@@ -811,7 +811,8 @@ namespace WpfConfigTool.ViewModels
 			dev.SensorParams.RemOutput = databuffer[21];
 			dev.SensorParams.TODAlarmLev = databuffer[22];
 
-			if(databuffer.Length==_recSize-1)
+			// Minor 0 records (23 bytes) end before the coincidence time.
+			if(databuffer.Length > 23)
 			{
 				dev.SensorParams.CoincidenceConfT = (byte)(databuffer[23] * 30);
 			}
