@@ -2472,6 +2472,7 @@ namespace WpfConfigTool.ViewModels
 
 			// Records are 69 bytes: category, address, sub address, then 66 bytes of UTF-16
 			// big-endian text, so at most 33 characters.
+			_recTxtSize = 69;
 			int totalUsedBytes = _recTxtSize * numOfRecords;
 			// add one byte for tx byte
 			var databuffer = new byte[totalUsedBytes + 1];
@@ -2810,11 +2811,15 @@ namespace WpfConfigTool.ViewModels
 				byte major = br.ReadByte();
 				// minor
 				byte minor = br.ReadByte();
-				// Major 1 files use 66-byte records with no type, address or sub address bytes.
-				// _recTxtSize is a field, so this value stays for later calls on this instance.
+				// Major 1 files use 66-byte records with no type, address or sub address bytes;
+				// other files use 69-byte records.
 				if (major == 1)
 				{
 					_recTxtSize = 66;
+				}
+				else
+				{
+					_recTxtSize = 69;
 				}
 
 				// record size
@@ -2823,7 +2828,7 @@ namespace WpfConfigTool.ViewModels
 				{
 					Mouse.OverrideCursor = Cursors.Arrow;
 					MessageBox.Show(string.Format(ConfigStrings.txtCurrentRecSize, recSize) + Environment.NewLine +
-									string.Format(ConfigStrings.txtExpectedRecSize, _recSize) +
+									string.Format(ConfigStrings.txtExpectedRecSize, _recTxtSize) +
 									Environment.NewLine + string.Format(ConfigStrings.txtDataFormatVer, major, minor));
 					Mouse.OverrideCursor = Cursors.Wait;
 					return result;
