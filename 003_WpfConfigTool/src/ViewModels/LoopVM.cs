@@ -3211,7 +3211,8 @@ namespace WpfConfigTool.ViewModels
         }
 
         /// <summary>
-        /// Updates the device texts from excel file.
+        /// Updates the device texts from excel file. The export writes each apostrophe twice, so
+        /// a doubled one is read back as one.
         /// </summary>
         /// <param name="rows">Rows from the Excel Sheet/Worksheet</param>
         /// <param name="loopNum">Loop number to which these values are to be updated.</param>
@@ -3251,7 +3252,7 @@ namespace WpfConfigTool.ViewModels
 
 					if (category == 0)
 					{
-						string sText = row[2].ToString();
+						string sText = row[2].ToString().Replace("''", "'");
 						Device imod = this._loops[loop].DeviceCategories[category].Devices.FirstOrDefault(i => i.Address == address);
 
 						if (imod != null)
@@ -3280,12 +3281,12 @@ namespace WpfConfigTool.ViewModels
 						// header, column 1 holds the sub address and column 3 the text.
 						if (!row.ColumnNames.Contains(ConfigStrings.txtChannel))
 						{
-							sText = row[2].ToString();
+							sText = row[2].ToString().Replace("''", "'");
 						}
 						if (row.ColumnNames.Contains(ConfigStrings.txtChannel))
 						{
 							byte.TryParse(row[1].ToString(), out subAddress);
-							sText = row[3].ToString();
+							sText = row[3].ToString().Replace("''", "'");
 						}
 
 						Device imod =
